@@ -1,0 +1,79 @@
+using System;
+using System.ComponentModel;
+
+using System.Dynamic;
+using Microsoft.FSharp.Core;
+using Microsoft.FSharp.Core.CompilerServices;
+using System.Windows.Forms;
+using System.Drawing;
+using PerfMonitor;
+using VSLab.Shell;
+
+namespace VSLab.Shell {
+    [Serializable]
+    public class PerfMonSynorex : Synorex, IDisposable
+    {
+    internal FastFunc<Microsoft.FSharp.Core.Unit, Unit> Sampler;
+    internal System.Windows.Forms.Timer SampleTimer;
+    internal string Caption;
+    internal bool MemoryVisible;
+    internal float PrivateMemoryMb;
+    internal float WorkingSetMb;
+    internal int FsCpuPercent;
+    internal int VsCpuPercent;
+
+    internal TimeSpan LastFsCpuTime;
+    internal TimeSpan LastVsCpuTime;
+    internal DateTime LastSampleTime;
+    internal Ref<PerfMonSynorex> SelfRef;
+        [CategoryAttribute("Perfmon Style")]
+        public Color Background
+        {
+            get
+            {
+                return base.BackColor;
+            }
+            set
+            {
+                base.BackColor = value;
+            }
+        }
+        [CategoryAttribute("Perfmon Style")]
+        public bool ShowMemory
+        {
+            get { return MemoryVisible; }
+            set { 
+                this.MemoryVisible = value;
+                base.Invalidate();
+            }
+        }
+
+        void IDisposable.Dispose() {
+            SampleTimer.Stop();
+        }
+
+
+        public override void OnPaint(PaintEventArgs e)
+        {
+            Graphics g = e.Graphics;
+            MonitorHelpers.DrawMeter(this, g, "VS: " + VsCpuPercent + "%", VsCpuPercent, (PointF)new Point(10, 5));
+            MonitorHelpers.DrawMeter(this, g, "FS: " + FsCpuPercent + "%", FsCpuPercent, (PointF)new Point(10, 17));
+            if (MemoryVisible)
+            {
+                g.DrawString(String.Format("F# ws: {0:f3}Mb", WorkingSetMb), this.Font, Brushes.White, new RectangleF(115, 5, 100, 10));
+                g.DrawString(String.Format("F# mem: {0:f3}Mb", PrivateMemoryMb), this.Font, Brushes.White, new RectangleF(115, 17, 100, 10));
+            }
+        }
+        public override void OnSynorexVisibilityChange(bool v)
+        {
+            if (v)
+                SampleTimer.Start();
+            else
+                SampleTimer.Stop();
+        }
+        public override System.String[] BrowsableCategories()
+        {
+            return new string[] { "Perfmon Style" };
+        }
+    }
+}

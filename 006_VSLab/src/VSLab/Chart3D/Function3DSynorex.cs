@@ -1,0 +1,353 @@
+namespace VSLab.Chart3D
+{
+    using System.Drawing;
+    using System.Windows.Forms;
+    using Microsoft.DirectX;
+    using Microsoft.DirectX.Direct3D;
+    using System.Timers;
+    using Microsoft.FSharp.Core;
+    using Microsoft.FSharp.Collections;
+    using Microsoft.FSharp.Primitives.Basics;
+    using Microsoft.FSharp.Control;
+    using VSLab.Core.FSharp;
+
+
+    [System.Serializable]
+    public class Function3DSynorex : Synorex, System.IDisposable
+    {
+      // Member fields
+      internal string appName;
+      internal Ref<Option<MouseEventArgs>> lastMouseDown;
+      internal view current_viewpoint;
+      internal string[] titles = { "x", "y", "z" };
+      internal Device dev = null;
+      internal PresentParameters pp;
+      internal System.Timers.Timer timer;
+    
+      internal Tuple<FastFunc<double, Unit>, IEvent<double>> eventPair;
+
+      internal FastFunc<FastFunc<double, double>,
+          FastFunc<Tuple<int, int>, Tuple<double[,], double[,]>>>
+      surface = null;
+      internal FastFunc<FastFunc<double, double>,
+          FastFunc<int, FastFunc<int, double>>>
+      interpolate = null;
+      internal FastFunc<double,
+          FastFunc<Tuple<double, double>, double>>
+      sigmoid = null;
+      internal Ref<Tuple<double, double>> sig_params;
+      internal FastFunc<FastFunc<Tuple<double, double>, double>,
+          FastFunc<Device, Unit>>
+                     drawSurface = null;
+      internal FastFunc<int, FastFunc<int, List<Tuple<int, int>>>>
+      f_1 = null,
+      f_2 = null;
+      internal Ref<Tuple<double[,], double[,]>> fset;
+      internal FastFunc<Tuple<int, int>,
+          Tuple<double[,], double[,]>>
+      rand_fg_sets = null;
+      internal FastFunc<int, FastFunc<int, double>>
+      rand_of_fg_sets = null;
+
+      internal TypeFunc fromXYZ_1, colorFromZ_1, fromXYZ_2, colorFromZ_2;
+      internal FastFunc<Tuple<double[,], double[,]>,
+          FastFunc<Tuple<int, int>, Tuple<double, double>>>
+      calcMinMax = null; internal TypeFunc fst_1, snd_1, fst_2, snd_2;
+      internal List<CustomVertex.PositionNormalColored> green_vertexes;
+      internal FastFunc<Unit, List<CustomVertex.PositionNormalColored>> zeroToXYCross;
+
+      internal List<CustomVertex.PositionNormalColored> colored_vertexes;
+      internal List<Vector3> vertexes;
+
+      internal int num_seg;
+      internal FastFunc<view, FastFunc<Device, Unit>> handleKeys;
+
+      internal FastFunc<view, FastFunc<moveEvent, Unit>> applyEvent;
+
+      internal FastFunc<int, FastFunc<int, List<List<Tuple<int, int>>>>> mis_1;
+      internal FastFunc<int, FastFunc<int, List<Tuple<int, int>>>> MakeIndexSequence;
+      internal FastFunc<List<CustomVertex.PositionNormalColored>, FastFunc<Device, Unit>> translateFromXYZ, translateFromR;
+      internal FastFunc<VertexBuffer, FastFunc<PrimitiveType, FastFunc<int, FastFunc<Device, Unit>>>> drawGrid;
+      internal FastFunc<Device, FastFunc<CustomVertex.PositionNormalColored[], VertexBuffer>> createVertexBuffer;
+      internal FastFunc<Device, Unit> drawSurface1;
+      internal FastFunc<Device, FastFunc<Function3DSynorex, Unit>> drawScene;
+      internal FastFunc<Device, FastFunc<PresentParameters, FastFunc<Function3DSynorex, FastFunc<FastFunc<Unit, Unit>, Unit>>>> fillData;
+      internal FastFunc<Color, FastFunc<Device, Unit>> fillColor; internal FastFunc<Function3DSynorex, FastFunc<FastFunc<Unit, Unit>, Unit>> setScene;
+      internal FastFunc<Device, FastFunc<PresentParameters, FastFunc<FastFunc<Unit, Unit>, Unit>>> setupDevice;
+      internal FastFunc<Unit, PresentParameters> defaultPP;
+      internal FastFunc<double, Color> default_colorFromZ;
+      internal FastFunc<Vector3, FastFunc<Matrix, Matrix>> rotAroundAxis;
+      internal FastFunc<Vector3, CustomVertex.PositionNormalColored> defaultZeroVertex;
+      internal FastFunc<Color, FastFunc<Vector3, CustomVertex.PositionNormalColored>> vertexFromHalfRaw;
+      internal FastFunc<float, FastFunc<Vector3, Vector3>> mulv_float;
+      internal Vector3 zero, ox, oy, oz;
+      internal FastFunc<Tuple<double, double, double>, Vector3> mkVertex;
+      internal double M_PI;
+      internal FastFunc<Unit, double> gettickcount;
+      internal TypeFunc make_sigmoid1;
+      internal Ref<FastFunc<double,
+      FastFunc<Tuple<double, double>, double>>>
+          myFn;
+      internal Ref<Color> axisColor, background;
+      internal Ref<Function3DSynorex> self;
+      
+      // Constructor
+      public Function3DSynorex()
+      {
+        Function3DSynorex objself = this;
+        objself.self = new Ref<Function3DSynorex>(null);
+        objself.axisColor = new Ref<Color>(Color.White);
+        objself.background = new Ref<Color>(Color.Black);
+        objself.myFn = new Ref<FastFunc<double,
+                                       FastFunc<Tuple<double, double>, double>>>(
+            new Function3DClosures.DefaultFunction());
+        objself.make_sigmoid1 = new Function3DClosures.MapRange();
+        objself.gettickcount = new Function3DClosures.TickCount();
+        objself.M_PI = 3.141592653589793;
+        objself.mkVertex = new Function3DClosures.MakeVertex();
+        objself.zero = objself.mkVertex.Invoke(new Tuple<double,double,double>(0.0, 0.0, 0.0));
+        objself.ox = objself.mkVertex.Invoke(new Tuple<double,double,double>(1.0, 0.0, 0.0));
+        objself.oy = objself.mkVertex.Invoke(new Tuple<double,double,double>(0.0, 1.0, 0.0));
+        objself.oz = objself.mkVertex.Invoke(new Tuple<double,double,double>(0.0, 0.0, 1.0));
+        objself.mulv_float = new Function3DClosures.ScaleVector();
+        objself.vertexFromHalfRaw = new Function3DClosures.VertexFromHalfRaw(objself);
+        objself.defaultZeroVertex = new Function3DClosures.DefaultZeroVertex(objself);
+        objself.rotAroundAxis = new Function3DClosures.RotateAroundAxis();
+        objself.default_colorFromZ = new Function3DClosures.DefaultColorFromZ();
+        objself.defaultPP = new Function3DClosures.DefaultPresentParameters();
+        objself.setupDevice = new Function3DClosures.SetupDevice(objself);
+        objself.setScene = new Function3DClosures.SetScene();
+        objself.fillColor = new Function3DClosures.FillColor();
+        objself.fillData = new Function3DClosures.FillData(objself);
+        objself.drawScene = new Function3DClosures.DrawSceneFunction();
+        objself.drawSurface1 = new Function3DClosures.DrawSurface1();
+        objself.createVertexBuffer = new Function3DClosures.CreateVertexBuffer();
+        objself.drawGrid = new Function3DClosures.DrawGrid();
+        objself.translateFromR = new Function3DClosures.TranslateFromR(objself);
+        objself.translateFromXYZ = new Function3DClosures.TranslateFromXYZ(objself);
+        objself.MakeIndexSequence = new Function3DClosures.MakeIndexSequence(objself);
+        objself.mis_1 = new Function3DClosures.MakeIndexSequences(objself);
+        objself.applyEvent = new Function3DClosures.ApplyEvent(objself);
+        objself.handleKeys = new Function3DClosures.HandleKeys(objself);
+        objself.num_seg = 6;
+        FastFunc<int, FastFunc<int, FastFunc<FastFunc<int, List<Vector3>>, List<List<Vector3>>>>> rangeMap =
+            (FastFunc<int, FastFunc<int, FastFunc<FastFunc<int, List<Vector3>>, List<List<Vector3>>>>>)objself.make_sigmoid1.Specialize<List<Vector3>>();
+        List<List<Vector3>> rows = FastFunc<int, int>.InvokeFast3<FastFunc<int, List<Vector3>>, List<List<Vector3>>>(
+            rangeMap, 0, objself.num_seg, new Function3DClosures.GridRow(objself));
+        objself.vertexes = Microsoft.FSharp.Primitives.Basics.List.concat<List<List<Vector3>>, Vector3>(rows);
+        objself.colored_vertexes = objself.vertexes.Map<CustomVertex.PositionNormalColored>(objself.vertexFromHalfRaw.Invoke(Color.Gray));
+        objself.zeroToXYCross = new Function3DClosures.ZeroToXYCross(objself);
+        objself.green_vertexes = objself.zeroToXYCross.Invoke(null);
+        objself.snd_2 = new Function3DClosures.Snd2(objself);
+        objself.fst_2 = new Function3DClosures.Fst2(objself);
+        objself.snd_1 = new Function3DClosures.Snd1();
+        objself.fst_1 = new Function3DClosures.Fst1();
+        objself.calcMinMax = new Function3DClosures.CalcMinMax();
+        objself.colorFromZ_2 = new Function3DClosures.ColorFromZ2(objself);
+        objself.fromXYZ_2 = new Function3DClosures.FromXYZ2(objself);
+        objself.colorFromZ_1 = new Function3DClosures.ColorFromZ1(objself);
+        objself.fromXYZ_1 = new Function3DClosures.FromXYZ1(objself);
+        objself.rand_of_fg_sets = new Function3DClosures.RandOfFgSets();
+        objself.rand_fg_sets = new Function3DClosures.RandFgSets(objself);
+        objself.fset = new Ref<Tuple<double[,], double[,]>>(objself.rand_fg_sets.Invoke(new Tuple<int, int>(20, 20)));
+        objself.f_2 = new Function3DClosures.F2();
+        objself.f_1 = new Function3DClosures.F1(objself);
+        objself.drawSurface = new Function3DClosures.DrawSurface(objself);
+        objself.sig_params = new Ref<Tuple<double, double>>(new Tuple<double, double>(0.0, 1.5));
+        objself.sigmoid = new Function3DClosures.Sigmoid(objself);
+        objself.interpolate = new Function3DClosures.Interpolate(objself);
+        objself.surface = new Function3DClosures.Surface(objself);
+        objself.eventPair = IEventModule.create<double>();
+        objself.timer = new System.Timers.Timer(50.0);
+        objself.pp = objself.defaultPP.Invoke(null);
+        objself.current_viewpoint = new view(Matrix.RotationYawPitchRoll(0.0f, 0.0f, 0.0f),
+            FastFunc<float, Vector3>.InvokeFast2<Vector3>(objself.mulv_float, 0.5f, objself.ox + objself.oy + objself.oz),
+            2.0);
+        objself.lastMouseDown = new Ref<Option<MouseEventArgs>>(null);
+        objself.appName = "VSLab 3D function";
+        objself.self.contents = objself;
+      }
+
+      public string Name
+      {
+        set { appName = value; base.Name = value; }
+      }
+
+      public override void Show()
+      {
+        base.Show();
+        dev = new Device(0,
+            Microsoft.DirectX.Direct3D.DeviceType.Hardware,
+            this.SynorexHandle,
+            CreateFlags.SoftwareVertexProcessing, pp);
+        this.SetStyle(ControlStyles.Opaque | ControlStyles.AllPaintingInWmPaint, true);
+        System.Timers.Timer event1 = timer;
+        IEvent<ElapsedEventArgs> elapsed = new Function3DClosures.TimerElapsedEvent(event1);
+        elapsed.Add(new Function3DClosures.RefreshOnElapsed(this));
+        Device event2 = dev;
+        IEvent<System.EventArgs> disposing = new Function3DClosures.DeviceDisposingEvent(event2);
+        disposing.Add(new Function3DClosures.DisposeTimer(this));
+        FastFunc<Device, Function3DSynorex>.InvokeFast2<Unit>(this.drawScene, dev, this);
+        IEvent<double> event3 = eventPair.Item2;
+        event3.Add(new Function3DClosures.UpdateTitle(this));
+        event3.Add(new Function3DClosures.UpdateFunction(this));
+        event3.Add(new Function3DClosures.SetRenderState(this));
+        event3.Add(new Function3DClosures.HandleKeysOnDraw(this));
+        timer.Start();
+      }
+
+      public IEvent<double> DrawScene
+      {
+        get { return eventPair.Item2; }
+      }
+
+      public Device Device
+      {
+        get { return dev; }
+      }
+
+      public System.Timers.Timer Timer
+      {
+        get { return timer; }
+      }
+
+      public string XAxisName
+      {
+        get { return titles[0]; }
+        set { titles[0] = value; base.Invalidate(); }
+      }
+
+      public string YAxisName
+      {
+        get { return titles[1]; }
+        set { titles[1] = value; base.Invalidate(); }
+      }
+
+      public string ZAxisName
+      {
+        get { return titles[2]; }
+        set { titles[2] = value; base.Invalidate(); }
+      }
+
+      public FastFunc<double,
+          FastFunc<Tuple<double, double>, double>> Function
+      {
+        get { return myFn.contents; }
+        set { myFn.contents = value; base.Invalidate(); }
+      }
+
+      [System.ComponentModel.Category("Style")]
+      public System.Drawing.Color AxisColor
+      {
+        get { return axisColor.contents; }
+        set
+        {
+          axisColor.contents = value;
+          green_vertexes = zeroToXYCross.Invoke(null);
+          base.Invalidate();
+        }
+      }
+
+
+      [System.ComponentModel.Category("Style")]
+      public System.Drawing.Color Background
+      {
+        get { return background.contents; }
+        set { background.contents = value; base.Invalidate(); }
+      }
+
+      public override void OnMouseDown(MouseEventArgs args)
+      {
+        lastMouseDown.contents = new Option<MouseEventArgs>(args);
+      }
+
+      public override void OnMouseUp(MouseEventArgs _arg3)
+      {
+        lastMouseDown.contents = null;
+      }
+
+      public override void OnMouseMove(MouseEventArgs args)
+      {
+        Option<MouseEventArgs> opt = lastMouseDown.contents;
+        if (opt == null)
+        {
+          return;
+        }
+        else
+        {
+          MouseEventArgs args2 = opt._Some1;
+          // OK, lastMouseDown was of the form (Some(args)).  We can update the view accordingly
+          moveEvent mv = new moveEvent(
+            args.X - args2.X,
+            args2.Y - args.Y,
+            (int)args.Button,
+            (int)Control.ModifierKeys
+          );
+          FastFunc<view, moveEvent>.InvokeFast2<Unit>(this.applyEvent, this.current_viewpoint, mv);
+          lastMouseDown.contents = new Option<MouseEventArgs>(args);
+        }
+
+      }
+
+      public override bool IsInputKey(Keys k)
+      {
+        return true;
+      }
+
+      public override void OnKeyDown(KeyEventArgs e)
+      {
+        Tuple<int, int> deltaxy;
+        switch (e.KeyCode)
+        {
+          case Keys.Left: case Keys.A:
+            deltaxy = new Tuple<int, int>(-5, 0);
+            break;
+          case Keys.Right: case Keys.D:
+            deltaxy = new Tuple<int, int>(5, 0);
+            break;
+          case Keys.Up: case Keys.W:
+            deltaxy = new Tuple<int, int>(0, 5);
+            break;
+          case Keys.Down: case Keys.S:
+            deltaxy = new Tuple<int, int>(0, -5);
+            break;
+          default:
+            deltaxy = new Tuple<int, int>(0, 0);
+            break;
+        }
+        int delta_x = deltaxy.Item1;
+        int delta_y = deltaxy.Item2;
+        FastFunc<view, moveEvent>.InvokeFast2<Unit>(this.applyEvent,
+          this.current_viewpoint, new moveEvent(delta_x, delta_y, (int)e.KeyCode, (int)e.Modifiers));
+
+      }
+
+      public override void OnPaintBackground(PaintEventArgs evt)
+      {
+
+      }
+
+      public override void OnPaint(PaintEventArgs evt)
+      {
+        if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Device>(dev, null))
+        {
+          Tuple<FastFunc<double, Unit>, IEvent<double>> pair = eventPair;
+          FastFunc<double, Unit> evtFn = pair.Item1;
+          FastFunc<Device, PresentParameters>.InvokeFast4<Function3DSynorex,
+              FastFunc<Unit, Unit>, Unit>(fillData, dev, pp, this, new Function3DClosures.RaiseDrawScene(this, evtFn));
+        }
+      }
+
+
+      public override void OnSynorexVisibilityChange(bool v)
+      {
+        timer.Enabled = v;
+
+      }
+
+      void System.IDisposable.Dispose()
+      {
+        this.Timer.Stop();
+      }
+    }
+}
