@@ -8,6 +8,12 @@ public static class Program
     internal static bool RemoveRequested;
     internal static bool UseUserScope;
 
+    [System.STAThread]
+    public static void Main()
+    {
+        Setup.Run();
+    }
+
     public static string[] Arguments
     {
         get

@@ -18,7 +18,7 @@ namespace PackageInstaller
 
         public static void Run()
         {
-            CommandLineArgs = Environment.GetCommandLineArgs();
+            CommandLineArgs = System.Environment.GetCommandLineArgs();
             if ((Program.Arguments.Length < 2) || (Program.Arguments.Length > 4))
             {
                 Program.error<Unit>("Invalid number of arguments.\n");

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Dynamic;
 using Microsoft.FSharp.Control;
 using Microsoft.FSharp.Core;
-using Microsoft.FSharp.Core.CompilerServices;
 using System.Windows.Forms;
 using VSLab.Shell;
 

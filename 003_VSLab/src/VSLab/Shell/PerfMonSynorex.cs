@@ -3,7 +3,6 @@ using System.ComponentModel;
 
 using System.Dynamic;
 using Microsoft.FSharp.Core;
-using Microsoft.FSharp.Core.CompilerServices;
 using System.Windows.Forms;
 using System.Drawing;
 using PerfMonitor;
@@ -26,6 +25,22 @@ namespace VSLab.Shell {
     internal TimeSpan LastVsCpuTime;
     internal DateTime LastSampleTime;
     internal Ref<PerfMonSynorex> SelfRef;
+
+        public PerfMonSynorex()
+        {
+            SelfRef = new Ref<PerfMonSynorex>(null);
+            base.BackColor = Color.Black;
+            LastSampleTime = DateTime.Now;
+            LastVsCpuTime = System.Diagnostics.Process.GetProcessById(VSLab.Environment.VSPID()).TotalProcessorTime;
+            LastFsCpuTime = System.Diagnostics.Process.GetCurrentProcess().TotalProcessorTime;
+            Sampler = new MonitorHelpers.SampleUpdater { @this = this };
+            SampleTimer = new System.Windows.Forms.Timer();
+            SampleTimer.Interval = 1000;
+            ((Microsoft.FSharp.Control.IEvent<EventArgs>)new MonitorHelpers.TimerEvent(SampleTimer)).Add(new MonitorHelpers.SampleTick(this));
+            SampleTimer.Start();
+            SelfRef.contents = this;
+        }
+
         [CategoryAttribute("Perfmon Style")]
         public Color Background
         {

@@ -31,7 +31,7 @@ namespace h.i
             LoadedControls = new List<UserControl>();
             global::VSLab.Environment.Options = new global::VSLab.Environment.EnvironmentOptions();
             RoamingAppDataPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-            UserDataRoot = global::VSLab.Environment.CommonVSLabApplicationData + "\\Valravio\\VSLab\\";
+            UserDataRoot = (global::VSLab.Environment.CommonVSLabApplicationData + "\\Valravio\\VSLab\\").Replace('\\', Path.DirectorySeparatorChar);
             if (!Directory.Exists(global::VSLab.Environment.VSLabUserDataDir))
             {
                 Directory.CreateDirectory(global::VSLab.Environment.VSLabUserDataDir);
@@ -53,8 +53,8 @@ namespace h.i
         {
             PackageStates = new Dictionary<string, bool>();
             InstallDir = global::VSLab.Environment.VSLabInstallDir();
-            InstallPackagesDir = global::VSLab.Packages.InstallDir + "packages\\";
-            UserPackagesDir = global::VSLab.Environment.VSLabUserDataDir + "packages\\";
+            InstallPackagesDir = (global::VSLab.Packages.InstallDir + "packages\\").Replace('\\', Path.DirectorySeparatorChar);
+            UserPackagesDir = (global::VSLab.Environment.VSLabUserDataDir + "packages\\").Replace('\\', Path.DirectorySeparatorChar);
             if (!Directory.Exists(global::VSLab.Packages.UserPackageDir))
             {
                 Directory.CreateDirectory(global::VSLab.Packages.UserPackageDir);
