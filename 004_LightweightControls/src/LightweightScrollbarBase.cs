@@ -178,6 +178,15 @@ namespace LightweightControls
 
         abstract public void drawIncrementArrow(Graphics gfx, Color fillColor, Color borderColor);
 
+        /// <summary>Draws a triangle through the three points with the given fill and border.</summary>
+        internal static void drawArrow(Graphics gfx, Color fillColor, Color borderColor, params Point[] triangle)
+        {
+            using (Brush fill = new SolidBrush(fillColor))
+                gfx.FillPolygon(fill, triangle);
+            using (Pen border = new Pen(borderColor))
+                gfx.DrawPolygon(border, triangle);
+        }
+
         abstract public void drawThumbFunc(Graphics gfx, Rectangle bounds, System.Windows.Forms.VisualStyles.ScrollBarState state);
         abstract public void drawDecrementTrackFunc(Graphics gfx, Rectangle bounds, System.Windows.Forms.VisualStyles.ScrollBarState state);
         abstract public void drawThumbGripFunc(Graphics gfx, Rectangle bounds, System.Windows.Forms.VisualStyles.ScrollBarState state);
@@ -196,7 +205,7 @@ namespace LightweightControls
             updateArrowAndTrack((int)Math.Round((double)delta * getUpdateDelta()));
         }
 
-        internal bool drawThumb { get { return true; } }
+        internal bool drawThumb { get { return System.Windows.Forms.VisualStyles.VisualStyleRenderer.IsElementDefined(System.Windows.Forms.VisualStyles.VisualStyleElement.ScrollBar.GripperHorizontal.Normal); } } // GTK draws no grips
 
         internal void moveIncrement() { this.move(defaultSmallChange); }
         internal void moveDecrement() { this.move(-defaultSmallChange); }

@@ -21,11 +21,11 @@ namespace LightweightControls
             switch (state)
             {
                 case State.DecrementArrowOver:
-                    return ScrollBarArrowButtonState.LeftArrowHot;
+                    return ScrollBarArrowButtonState.LeftHot;
                 case State.DecrementArrowClicked:
-                    return ScrollBarArrowButtonState.LeftArrowPressed;
+                    return ScrollBarArrowButtonState.LeftPressed;
                 default:
-                    return ScrollBarArrowButtonState.LeftArrowNormal;
+                    return ScrollBarArrowButtonState.LeftNormal;
             }
         }
 
@@ -34,11 +34,11 @@ namespace LightweightControls
             switch (state)
             {
                 case State.DecrementArrowOver:
-                    return ScrollBarArrowButtonState.RightArrowHot;
+                    return ScrollBarArrowButtonState.RightHot;
                 case State.DecrementArrowClicked:
-                    return ScrollBarArrowButtonState.RightArrowPressed;
+                    return ScrollBarArrowButtonState.RightPressed;
                 default:
-                    return ScrollBarArrowButtonState.RightArrowNormal;
+                    return ScrollBarArrowButtonState.RightNormal;
             }
         }
 
@@ -65,8 +65,8 @@ namespace LightweightControls
         public override Tuple<ScrollBarArrowButtonState, ScrollBarArrowButtonState> getDisabledArrowStates()
         {
             return new Tuple<ScrollBarArrowButtonState, ScrollBarArrowButtonState>(
-                ScrollBarArrowButtonState.LeftArrowDisabled,
-                ScrollBarArrowButtonState.RightArrowDisabled
+                ScrollBarArrowButtonState.LeftDisabled,
+                ScrollBarArrowButtonState.RightDisabled
                 );
         }
 
@@ -96,6 +96,18 @@ namespace LightweightControls
         {
             move(mousePos.X);
         }
+
+        public override void drawDecrementArrow(Graphics gfx, Color fillColor, Color borderColor)
+        {
+            Rectangle r = decrementArrow;
+            drawArrow(gfx, fillColor, borderColor, new Point(r.X + r.Width / 3, r.Y + r.Height / 2), new Point(r.Right - r.Width / 3, r.Y + r.Height / 4), new Point(r.Right - r.Width / 3, r.Bottom - r.Height / 4));
+        }
+
+        public override void drawIncrementArrow(Graphics gfx, Color fillColor, Color borderColor)
+        {
+            Rectangle r = incrementArrow;
+            drawArrow(gfx, fillColor, borderColor, new Point(r.Right - r.Width / 3, r.Y + r.Height / 2), new Point(r.X + r.Width / 3, r.Y + r.Height / 4), new Point(r.X + r.Width / 3, r.Bottom - r.Height / 4));
+        }
     }
 
     [Serializable]
@@ -113,11 +125,11 @@ namespace LightweightControls
             switch (state)
             {
                 case State.DecrementArrowOver:
-                    return ScrollBarArrowButtonState.UpArrowHot;
+                    return ScrollBarArrowButtonState.UpHot;
                 case State.DecrementArrowClicked:
-                    return ScrollBarArrowButtonState.UpArrowPressed;
+                    return ScrollBarArrowButtonState.UpPressed;
                 default:
-                    return ScrollBarArrowButtonState.UpArrowNormal;
+                    return ScrollBarArrowButtonState.UpNormal;
             }
         }
 
@@ -126,11 +138,11 @@ namespace LightweightControls
             switch (state)
             {
                 case State.DecrementArrowOver:
-                    return ScrollBarArrowButtonState.DownArrowHot;
+                    return ScrollBarArrowButtonState.DownHot;
                 case State.DecrementArrowClicked:
-                    return ScrollBarArrowButtonState.DownArrowPressed;
+                    return ScrollBarArrowButtonState.DownPressed;
                 default:
-                    return ScrollBarArrowButtonState.DownArrowNormal;
+                    return ScrollBarArrowButtonState.DownNormal;
             }
         }
 
@@ -160,8 +172,8 @@ namespace LightweightControls
         public override Tuple<ScrollBarArrowButtonState, ScrollBarArrowButtonState> getDisabledArrowStates()
         {
             return new Tuple<ScrollBarArrowButtonState, ScrollBarArrowButtonState>(
-                ScrollBarArrowButtonState.UpArrowDisabled,
-                ScrollBarArrowButtonState.DownArrowDisabled
+                ScrollBarArrowButtonState.UpDisabled,
+                ScrollBarArrowButtonState.DownDisabled
                 );
         }
 
@@ -208,6 +220,18 @@ namespace LightweightControls
         public override void updateThumb(Point mousePos)
         {
             move(mousePos.Y);
+        }
+
+        public override void drawDecrementArrow(Graphics gfx, Color fillColor, Color borderColor)
+        {
+            Rectangle r = decrementArrow;
+            drawArrow(gfx, fillColor, borderColor, new Point(r.X + r.Width / 2, r.Y + r.Height / 3), new Point(r.X + r.Width / 4, r.Bottom - r.Height / 3), new Point(r.Right - r.Width / 4, r.Bottom - r.Height / 3));
+        }
+
+        public override void drawIncrementArrow(Graphics gfx, Color fillColor, Color borderColor)
+        {
+            Rectangle r = incrementArrow;
+            drawArrow(gfx, fillColor, borderColor, new Point(r.X + r.Width / 2, r.Bottom - r.Height / 3), new Point(r.X + r.Width / 4, r.Y + r.Height / 3), new Point(r.Right - r.Width / 4, r.Y + r.Height / 3));
         }
     }
 }

@@ -14,6 +14,11 @@ namespace ExampleHost
         [STAThread]
         public static void Main(string[] args)
         {
+            if (args.Length > 0 && args[0] == "lightweight")
+            {
+                LightweightExample.Run();
+                return;
+            }
             WindowsMessages.Register();
             VisualStudio.StandIn.VisualStudio vs = new VisualStudio.StandIn.VisualStudio();
             VSLab.Environment.DTE = vs.DTE;
