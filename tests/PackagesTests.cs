@@ -36,7 +36,7 @@ namespace Tests
             string package = Path.Combine(Packages.UserPackageDir, "LoadTest.dll");
             File.Copy(Path.Combine(Bin, "VSLab.dll"), package, true);
             File.WriteAllText(Path.Combine(Packages.UserPackageDir, "NotAPackage.dll"), "text");
-            Host.VS.Commands.Clear();
+            Host.VS.Executed.Clear();
             try
             {
                 Packages.LoadPackages();
@@ -46,7 +46,7 @@ namespace Tests
                 File.Delete(package);
                 File.Delete(Path.Combine(Packages.UserPackageDir, "NotAPackage.dll"));
             }
-            Assert.Equal(2, Host.VS.Commands.FindAll(c => c.Equals(Tuple.Create("VSLabAddin+Addin.FSIExec", "open VSLab.Chart3D"))).Count);
+            Assert.Equal(2, Host.VS.Executed.FindAll(c => c.Equals(Tuple.Create("VSLabAddin+Addin.FSIExec", "open VSLab.Chart3D"))).Count);
             Assert.True(Packages.PackageStates[package]);
             Assert.Single(Packages.PackageStates);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -70,7 +71,29 @@ namespace Tests
         {
             synorex.ToolWindow.Visible = false;
             Assert.True(Host.Pump(() => synorex.visibility.Contains(false)));
-            Assert.Contains(Tuple.Create("VSLabAddin+Addin.PopulateHiddenSynorexsList", "recorder"), Host.VS.Commands);
+            Assert.Contains(Tuple.Create("VSLabAddin+Addin.PopulateHiddenSynorexsList", "recorder"), Host.VS.Executed);
+        }
+
+        [Fact]
+        public void ShowHiddenShowsTheNamedSynorexAgain()
+        {
+            synorex.ToolWindow.Visible = false;
+            Synorexs.ShowHidden("recorder");
+            Assert.True(synorex.ToolWindow.Visible);
+        }
+
+        [Fact]
+        public void TheConfigurationShowsTheStylePropertiesOfEachSynorex()
+        {
+            PerfMonSynorex perfMon = new PerfMonSynorex { Name = "perfmon" };
+            perfMon.Show();
+            Synorexs.ShowConfiguration();
+            Form form = Application.OpenForms.Cast<Form>().Last(f => f.Text == "VSLab configuration");
+            TabPage page = ((TabControl)form.Controls[0]).TabPages.Cast<TabPage>().Single(p => p.Text == "perfmon");
+            PropertyGrid grid = (PropertyGrid)page.Controls[0];
+            Assert.Same(perfMon, grid.SelectedObject);
+            Assert.Equal(new Attribute[] { new CategoryAttribute("Perfmon Style") }, grid.BrowsableAttributes.Cast<Attribute>());
+            form.Dispose();
         }
 
         [Fact]

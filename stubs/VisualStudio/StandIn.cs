@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.Remoting;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 
@@ -23,6 +24,12 @@ namespace VisualStudio.StandIn
         public static T Create<T>(object behaviour)
         {
             return (T)new StandIn(typeof(T), behaviour).GetTransparentProxy();
+        }
+
+        /// <summary>The behaviour object behind a proxy that Create made.</summary>
+        public static object BehaviourOf(object proxy)
+        {
+            return ((StandIn)RemotingServices.GetRealProxy(proxy)).behaviour;
         }
 
         public override IMessage Invoke(IMessage msg)

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -206,6 +207,36 @@ namespace VSLab
                 Environment.DTE.ExecuteCommand("VSLabAddin+Addin.PopulateHiddenSynorexsList", string.Join(",", hidden));
                 return null;
             }
+        }
+
+        /// <summary>Shows again the hidden synorex of that name (the add-in's HiddenSynorexs command).</summary>
+        public static void ShowHidden(string name)
+        {
+            foreach (Synorex s in Environment.LoadedControls.OfType<Synorex>().Where(s => s.Name == name))
+                s.ToolWindow.Visible = true;
+        }
+
+        /// <summary>Shows the style properties of the loaded synorexs, each in a property grid of its own.</summary>
+        public static void ShowConfiguration()
+        {
+            Form form = new Form();
+            form.Text = "VSLab configuration";
+            TabControl tabs = new TabControl();
+            tabs.Dock = DockStyle.Fill;
+            Launcher.Bootstrap.CategoryFactory category = new Launcher.Bootstrap.CategoryFactory();
+            foreach (Synorex s in Environment.LoadedControls.OfType<Synorex>())
+            {
+                PropertyGrid grid = new PropertyGrid();
+                grid.Dock = DockStyle.Fill;
+                AttributeCollection browsable = grid.BrowsableAttributes; // Mono's setter keeps a value only over one it already has
+                grid.BrowsableAttributes = new AttributeCollection(s.BrowsableCategories().Select(c => category.Invoke(c)).ToArray());
+                grid.SelectedObject = s;
+                TabPage page = new TabPage(s.Name);
+                page.Controls.Add(grid);
+                tabs.TabPages.Add(page);
+            }
+            form.Controls.Add(tabs);
+            form.Show();
         }
 
         /// <summary>Closes every shown synorex.</summary>
