@@ -26,6 +26,11 @@ namespace ExampleHost
             VSLab.Environment.DTE = vs.DTE;
             VSLab.Environment.VSProcessId = Process.GetCurrentProcess().Id;
 
+            if (args.Length > 0 && args[0] == "chart3d")
+            {
+                Chart3DExample.Run(vs);
+                return;
+            }
             if (args.Length > 0 && args[0] == "addin")
             {
                 RunAddin(vs, args);

@@ -263,15 +263,6 @@ namespace Function3DClosures {
       }
     }
     [Serializable()]
-    internal class DrawSceneFunc : FastFunc<Unit, Unit> {
-      public FastFunc<double, Unit> doDrawScene;
-      public Function3DSynorex Owner;
-      public DrawSceneFunc(Function3DSynorex owner, FastFunc<double, Unit> doDrawScene) : base() { this.Owner = owner; this.doDrawScene = doDrawScene; }
-      public override Unit Invoke(Unit _unit) {
-        return doDrawScene.Invoke(Owner.cj());
-      }
-    }
-    [Serializable()]
     internal class RefreshFunc : FastFunc<double, Unit> {
       public Function3DSynorex Owner;
       public RefreshFunc(Function3DSynorex owner) : base() { this.Owner = owner; }
@@ -353,69 +344,12 @@ namespace Function3DClosures {
         eventDelegate.Invoke(e);
       }
     }
-
-    [Serializable()]
-    internal class InvalidateFunc : FastFunc<ElapsedEventArgs, Unit> {
-      public Function3DSynorex Owner;
-      public InvalidateFunc(Function3DSynorex owner) : base() { this.Owner = owner; }
-      public override Unit Invoke(ElapsedEventArgs e) {
-        Owner.Invalidate();
-        return null;
-      }
-    }
-    [Serializable()]
-    [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-    [CompilationMapping(SourceConstructFlags.Closure)]
-    internal sealed class TimerElapsedEvent : IEvent<ElapsedEventHandler, ElapsedEventArgs> {
-      public System.Timers.Timer eventTarget;
-      public TimerElapsedEvent(System.Timers.Timer eventTarget) : base() { this.eventTarget = eventTarget; }
-      public void AddHandler(ElapsedEventHandler handler) {
-        eventTarget.Elapsed += (ElapsedEventHandler)handler;
-      }
-      public void RemoveHandler(ElapsedEventHandler handler) {
-        eventTarget.Elapsed -= (ElapsedEventHandler)handler;
-      }
-      public void Add(FastFunc<ElapsedEventArgs, Unit> callback) {
-        eventTarget.Elapsed += (ElapsedEventHandler)new ElapsedEventHandler(new TimerElapsedHandler(callback).Invoke);
-      }
-    }
-    [Serializable()]
-    [StructLayout(LayoutKind.Auto, CharSet = CharSet.Auto)]
-    [CompilationMapping(SourceConstructFlags.Closure)]
-    internal sealed class TimerElapsedHandler {
-      public FastFunc<ElapsedEventArgs, Unit> eventDelegate;
-      public TimerElapsedHandler(FastFunc<ElapsedEventArgs, Unit> eventDelegate) : base() { this.eventDelegate = eventDelegate; }
-      internal void Invoke(object sender, ElapsedEventArgs e) {
-        eventDelegate.Invoke(e);
-      }
-    }
     [Serializable()]
     internal class ColoredVertexFuncAlt : FastFunc<Vector3, PositionNormalColored> {
       public Color Color;
       public Function3DSynorex @this;
       public override PositionNormalColored Invoke(Vector3 position) {
         return this.@this.cm(Color, position);
-      }
-    }
-    [Serializable()]
-    internal class OrbitPointsFunc : FastFunc<int, List<Vector3>> {
-      public Function3DSynorex @this;
-      public override List<Vector3> Invoke(int i) {
-        float fraction = ((float)i) / ((float)this.@this.bt);
-        return new List<Vector3>._Cons(this.@this.cl(fraction, this.@this.br), new List<Vector3>._Cons(this.@this.bq + this.@this.cl(fraction, this.@this.br), new List<Vector3>._Cons(this.@this.cl(fraction, this.@this.bq), new List<Vector3>._Cons(this.@this.br + this.@this.cl(fraction, this.@this.bq), List<Vector3>.uniq_Empty))));
-      }
-    }
-    [Serializable()]
-    internal class WaveDensityFunc : Microsoft.FSharp.Core.OptimizedClosures.FastFunc2<double, Tuple<double, double>, double> {
-      public WaveDensityFunc() : base() {
-      }
-      public override double Invoke(double t, Tuple<double, double> point) {
-        double x = point.Item1;
-        double y = point.Item2;
-        double dx = x - 0.5;
-        double dy = y - 0.5;
-        double r = Math.Sqrt(dx * dx + dy * dy);
-        return Math.Exp(-4.0 * r) * Math.Sin(6.0 * 3.14 * r + t) + 0.5;
       }
     }
   }

@@ -1,5 +1,6 @@
 namespace VSLab.Chart3D
 {
+    using System;
     using System.Drawing;
     using System.Windows.Forms;
     using Microsoft.DirectX;
