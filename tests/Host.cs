@@ -11,10 +11,7 @@ namespace Tests
 
         static Host()
         {
-            ExampleHost.WindowsMessages.Register();
-            VS = new VisualStudio.StandIn.VisualStudio();
-            VSLab.Environment.DTE = VS.DTE;
-            VSLab.Environment.VSProcessId = Process.GetCurrentProcess().Id;
+            VS = ExampleHost.Program.PlayVisualStudio();
         }
 
         /// <summary>Runs the message loop until done holds or ten seconds have passed.</summary>

@@ -21,10 +21,7 @@ namespace ExampleHost
                 LightweightExample.Run();
                 return;
             }
-            WindowsMessages.Register();
-            VisualStudio.StandIn.VisualStudio vs = new VisualStudio.StandIn.VisualStudio();
-            VSLab.Environment.DTE = vs.DTE;
-            VSLab.Environment.VSProcessId = Process.GetCurrentProcess().Id;
+            VisualStudio.StandIn.VisualStudio vs = PlayVisualStudio();
 
             if (args.Length > 0 && args[0] == "chart3d")
             {
@@ -43,6 +40,16 @@ namespace ExampleHost
             p.Show();
 
             Application.Run(vs.ToolWindows[0]);
+        }
+
+        /// <summary>Registers Windows' message delivery and makes Visual Studio, this process, VSLab's.</summary>
+        public static VisualStudio.StandIn.VisualStudio PlayVisualStudio()
+        {
+            WindowsMessages.Register();
+            VisualStudio.StandIn.VisualStudio vs = new VisualStudio.StandIn.VisualStudio();
+            VSLab.Environment.DTE = vs.DTE;
+            VSLab.Environment.VSProcessId = Process.GetCurrentProcess().Id;
+            return vs;
         }
 
         /// <summary>

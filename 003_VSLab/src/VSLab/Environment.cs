@@ -25,7 +25,6 @@ namespace VSLab
         public static object DatiConPriorita;
         public static EnvironmentOptions Options;
         internal static FastFunc<Unit, Unit> populateHiddenFun;
-        internal static int vsPid;
         internal static EnvDTE80.DTE2 dte;
 
         static Environment()
@@ -57,14 +56,10 @@ namespace VSLab
         /// <summary>The id of the Visual Studio process VSLab works for, handed in at start-up.</summary>
         public static int VSPID()
         {
-            return vsPid;
+            return VSProcessId;
         }
 
-        public static int VSProcessId
-        {
-            get { return vsPid; }
-            set { vsPid = value; }
-        }
+        public static int VSProcessId { get; set; }
 
         /// <summary>The automation object of the Visual Studio process VSPID.</summary>
         public static EnvDTE80.DTE2 DTE

@@ -104,16 +104,13 @@ namespace VSLab
             return new string[0];
         }
 
-        internal void PaintInto(Rectangle clip, bool background)
+        internal void PaintInto(Graphics g, Rectangle clip, bool background)
         {
-            using (Graphics g = Graphics.FromHwnd(SynorexHandle))
-            {
-                g.SetClip(clip);
-                if (background)
-                    OnPaintBackground(new PaintEventArgs(g, clip));
-                else
-                    OnPaint(new PaintEventArgs(g, clip));
-            }
+            g.SetClip(clip);
+            if (background)
+                OnPaintBackground(new PaintEventArgs(g, clip));
+            else
+                OnPaint(new PaintEventArgs(g, clip));
         }
 
         /// <summary>Invalidate repaints the tool window, the synorex's only window on screen.</summary>
@@ -121,11 +118,12 @@ namespace VSLab
         {
             if (target == IntPtr.Zero)
                 return;
-            Rectangle all;
             using (Graphics g = Graphics.FromHwnd(SynorexHandle))
-                all = Rectangle.Ceiling(g.VisibleClipBounds);
-            PaintInto(all, true);
-            PaintInto(all, false);
+            {
+                Rectangle all = Rectangle.Ceiling(g.VisibleClipBounds);
+                PaintInto(g, all, true);
+                PaintInto(g, all, false);
+            }
         }
 
         internal static MouseEventArgs MouseArgs(Message m, MouseButtons button)
@@ -141,7 +139,8 @@ namespace VSLab
                 case Messages.CM_PAINT:
                 case Messages.CM_PAINTBACKGROUND:
                     int leftTop = (int)m.WParam, size = (int)m.LParam;
-                    PaintInto(new Rectangle(leftTop >> 16, (short)leftTop, size >> 16, (short)size), m.Msg == (int)Messages.CM_PAINTBACKGROUND);
+                    using (Graphics g = Graphics.FromHwnd(SynorexHandle))
+                        PaintInto(g, new Rectangle(leftTop >> 16, (short)leftTop, size >> 16, (short)size), m.Msg == (int)Messages.CM_PAINTBACKGROUND);
                     break;
                 case Messages.WM_LBUTTONDOWN: OnMouseDown(MouseArgs(m, MouseButtons.Left)); break;
                 case Messages.WM_RBUTTONDOWN: OnMouseDown(MouseArgs(m, MouseButtons.Right)); break;
