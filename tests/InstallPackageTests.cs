@@ -28,7 +28,7 @@ namespace Tests
             {
                 if (answerMessageBox)
                 {
-                    Xdotool("search --sync --name \"VSLab package installer\"");
+                    Xdotool("search --sync --onlyvisible --name \"VSLab package installer\"");
                     Xdotool("key Return");
                 }
                 Assert.True(installer.WaitForExit(30000));
