@@ -54,6 +54,30 @@ namespace Tests
         }
 
         [Fact]
+        public void TheArrowsAndTheTrackMoveBySmallChangeAndLargeChange()
+        {
+            LWHorizontalScrollbar bar = HostedScrollbar();
+            bar.SmallChange = 5;
+            bar.LargeChange = 20;
+            Click(120, 18);
+            Click(90, 18);
+            Assert.Equal(new[] { "SmallIncrement 5", "LargeIncrement 25" }, scrolls);
+        }
+
+        [Fact]
+        public void AssigningTheValueOrTheRangeMovesTheThumb()
+        {
+            LWHorizontalScrollbar bar = new LWHorizontalScrollbar(); // 80 wide: 40 between the arrows, the first ending at 20
+            bar.Value = 60;
+            Assert.Equal(20 + 24, bar.thumb.X);
+            bar.Maximum = 80;
+            Assert.Equal(20 + 30, bar.thumb.X);
+            bar.Minimum = 40;
+            Assert.Equal(20 + 20, bar.thumb.X); // 60 is halfway from 40 to 80
+            Assert.Equal(new Rectangle(20, 0, 20, 17), bar.decrementTrack);
+        }
+
+        [Fact]
         public void HoldingTheButtonRepeatsThroughTheTimer()
         {
             LWHorizontalScrollbar bar = HostedScrollbar();

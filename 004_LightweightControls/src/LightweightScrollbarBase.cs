@@ -57,6 +57,7 @@ namespace LightweightControls
                     if (value < this.value)
                         this.value = value;
                     this.maximum = value;
+                    updateBoundingRects();
                     Invalidate();
                 }
 
@@ -74,6 +75,7 @@ namespace LightweightControls
                     if (value > this.value)
                         this.value = value;
                     this.minimum = value;
+                    updateBoundingRects();
                     Invalidate();
                 }
 
@@ -87,8 +89,9 @@ namespace LightweightControls
                 if (this.value != value)
                 {
                     if (value < this.minimum || value > this.maximum)
-                        throw new ArgumentOutOfRangeException("The assigned value should be between Maximum and Minimum.");
+                        throw new ArgumentOutOfRangeException("value", "The assigned value should be between Maximum and Minimum.");
                     this.value = value;
+                    updateBoundingRects();
                     Invalidate();
                 }
 
@@ -100,7 +103,7 @@ namespace LightweightControls
             set
             {
                 if (value < 0)
-                    throw new ArgumentOutOfRangeException("The assigned value must be greater than or equal to 0.");
+                    throw new ArgumentOutOfRangeException("value", "The assigned value must be greater than or equal to 0.");
                 smallChange = value;
             }
         }
@@ -110,7 +113,7 @@ namespace LightweightControls
             set
             {
                 if (value < 0)
-                    throw new ArgumentOutOfRangeException("The assigned value must be greater than or equal to 0.");
+                    throw new ArgumentOutOfRangeException("value", "The assigned value must be greater than or equal to 0.");
                 largeChange = value;
             }
         }
@@ -207,11 +210,11 @@ namespace LightweightControls
 
         internal bool drawThumb { get { return System.Windows.Forms.VisualStyles.VisualStyleRenderer.IsElementDefined(System.Windows.Forms.VisualStyles.VisualStyleElement.ScrollBar.GripperHorizontal.Normal); } } // GTK draws no grips
 
-        internal void moveIncrement() { this.move(defaultSmallChange); }
-        internal void moveDecrement() { this.move(-defaultSmallChange); }
+        internal void moveIncrement() { this.move(smallChange); }
+        internal void moveDecrement() { this.move(-smallChange); }
 
-        internal void moveLargeIncrement() { this.move(defaultLargeChange); }
-        internal void moveLargeDecrement() { this.move(-defaultLargeChange); }
+        internal void moveLargeIncrement() { this.move(largeChange); }
+        internal void moveLargeDecrement() { this.move(-largeChange); }
 
         internal void timerOnTick()
         {

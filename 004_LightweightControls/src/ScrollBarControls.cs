@@ -33,9 +33,9 @@ namespace LightweightControls
         {
             switch (state)
             {
-                case State.DecrementArrowOver:
+                case State.IncrementArrowOver:
                     return ScrollBarArrowButtonState.RightHot;
-                case State.DecrementArrowClicked:
+                case State.IncrementArrowClicked:
                     return ScrollBarArrowButtonState.RightPressed;
                 default:
                     return ScrollBarArrowButtonState.RightNormal;
@@ -87,7 +87,7 @@ namespace LightweightControls
             decrementArrow = new Rectangle(0, 0, defaultArrowWidth, Size.Height);
             incrementArrow = new Rectangle(Size.Width - defaultArrowWidth, 0, defaultArrowWidth, Size.Height);
             float thumbStep = (this.Size.Width - defaultArrowWidth * 2) / (float)(this.Maximum - this.Minimum);
-            thumb = new Rectangle(decrementArrow.Width + (int)Math.Round((double)this.Value * thumbStep), 0, thumbWidth, Size.Height);
+            thumb = new Rectangle(decrementArrow.Width + (int)Math.Round((double)(this.Value - this.Minimum) * thumbStep), 0, thumbWidth, Size.Height);
             decrementTrack = new Rectangle(defaultArrowWidth, 0, thumb.X - decrementArrow.Right, Size.Height);
             incrementTrack = new Rectangle(thumb.Right, 0, incrementArrow.X - thumb.Right, Size.Height);
         }
@@ -137,9 +137,9 @@ namespace LightweightControls
         {
             switch (state)
             {
-                case State.DecrementArrowOver:
+                case State.IncrementArrowOver:
                     return ScrollBarArrowButtonState.DownHot;
-                case State.DecrementArrowClicked:
+                case State.IncrementArrowClicked:
                     return ScrollBarArrowButtonState.DownPressed;
                 default:
                     return ScrollBarArrowButtonState.DownNormal;
@@ -212,7 +212,7 @@ namespace LightweightControls
             decrementArrow = new Rectangle(0, 0, Size.Width, defaultArrowWidth);
             incrementArrow = new Rectangle(0, Size.Height - defaultArrowWidth, Size.Width, defaultArrowWidth);
             float thumbStep = (Size.Height - (2 * defaultArrowWidth)) / (float)(Maximum - Minimum);
-            thumb = new Rectangle(0, decrementArrow.Height + (int)Math.Round((double)Value * thumbStep), Size.Width, thumbWidth);
+            thumb = new Rectangle(0, decrementArrow.Height + (int)Math.Round((double)(Value - Minimum) * thumbStep), Size.Width, thumbWidth);
             decrementTrack = new Rectangle(0, defaultArrowWidth, Size.Width, thumb.Y - decrementArrow.Bottom);
             incrementTrack = new Rectangle(0, thumb.Bottom, Size.Width, incrementArrow.Y - thumb.Bottom);
         }
