@@ -166,6 +166,8 @@ namespace Tests
             object text = null;
             ((IDTCommandTarget)unconnected).QueryStatus("VSLabAddin+Addin.ShowVSLab", vsCommandStatusTextWanted.vsCommandStatusTextWantedNone, ref status, ref text);
             Assert.Equal(vsCommandStatus.vsCommandStatusInvisible, status);
+            ((IDTCommandTarget)unconnected).QueryStatus("VSLabAddin+Addin.SendTo", vsCommandStatusTextWanted.vsCommandStatusTextWantedNone, ref status, ref text);
+            Assert.Equal(vsCommandStatus.vsCommandStatusInvisible, status);
             Assert.Equal(vsCommandStatus.vsCommandStatusSupported | vsCommandStatus.vsCommandStatusEnabled, Status("ShowVSLab"));
         }
 

@@ -149,9 +149,11 @@ public static partial class VSLabAddin
     public override global::Microsoft.FSharp.Core.Unit Invoke(global::Microsoft.VisualStudio.CommandBars.CommandBarButton b, string img)
     {
       b.Style = global::Microsoft.VisualStudio.CommandBars.MsoButtonStyle.msoButtonIcon;
-      global::System.Drawing.Bitmap bitmap = (global::System.Drawing.Bitmap)global::System.Drawing.Image.FromFile(img);
-      b.Picture = (global::stdole.StdPicture)OleImageConverter.ConvertImage<global::System.Drawing.Bitmap>(bitmap);
-      b.Mask = (global::stdole.StdPicture)OleImageConverter.GetImageMask(bitmap);
+      using (global::System.Drawing.Bitmap bitmap = (global::System.Drawing.Bitmap)global::System.Drawing.Image.FromFile(img))
+      {
+        b.Picture = (global::stdole.StdPicture)OleImageConverter.ConvertImage<global::System.Drawing.Bitmap>(bitmap);
+        b.Mask = (global::stdole.StdPicture)OleImageConverter.GetImageMask(bitmap);
+      }
       return null;
     }
   }
@@ -180,7 +182,9 @@ public static partial class VSLabAddin
           mask.SetPixel(x, y, transparent ? global::System.Drawing.Color.White : global::System.Drawing.Color.Black);
         }
       }
-      return GetIPictureFromPicture(mask);
+      object picture = GetIPictureFromPicture(mask);
+      mask.Dispose();
+      return picture;
     }
   }
 
@@ -346,13 +350,13 @@ public static partial class VSLabAddin
             return;
           case "VSLabAddin+Addin.SendTo":
           {
-            global::EnvDTE.TextSelection selection = (global::EnvDTE.TextSelection)hostApplication.ActiveDocument.Selection;
-            string extension = global::System.IO.Path.GetExtension(hostApplication.ActiveWindow.Project.FileName);
-            if (!isConnected || !string.Equals(extension, ".fsharpp"))
+            if (!isConnected || hostApplication.ActiveDocument == null || hostApplication.ActiveWindow.Project == null
+              || !string.Equals(global::System.IO.Path.GetExtension(hostApplication.ActiveWindow.Project.FileName), ".fsharpp"))
             {
               statusOpt = global::EnvDTE.vsCommandStatus.vsCommandStatusInvisible;
               return;
             }
+            global::EnvDTE.TextSelection selection = (global::EnvDTE.TextSelection)hostApplication.ActiveDocument.Selection;
             statusOpt = selection.Text.Length > 0 ? available : global::EnvDTE.vsCommandStatus.vsCommandStatusUnsupported;
             return;
           }
