@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
+using System.Net.Sockets;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 using System.Windows.Forms;
 using VSLab;
 using VSLab.Shell;
@@ -47,6 +51,32 @@ namespace Tests
             Assert.Equal(toolWindow.Handle, synorex.SynorexHandle);
             Assert.Equal(synorex.Handle, toolWindow.target);
             Assert.Contains(synorex, VSLab.Environment.LoadedControls);
+        }
+
+        [Fact]
+        public void TheToolWindowRaisesHandleCreatedAndTheSynorexTakesOnlyAHandle()
+        {
+            VSLabCore.SynorexToolWindow window = new VSLabCore.SynorexToolWindow();
+            bool raised = false;
+            window.HandleCreated += (sender, e) => raised = true;
+            new Thread(new SocketServer(synorex).CreateServer).Start();
+            Assert.NotEqual(IntPtr.Zero, window.Handle);
+            Assert.True(raised);
+            Assert.Equal(synorex.Handle, window.target);
+            window.Dispose();
+
+            SocketServer server = new SocketServer(synorex);
+            Exception refused = null;
+            Thread serving = new Thread(() => { try { server.CreateServer(); } catch (Exception e) { refused = e; } });
+            serving.Start();
+            using (TcpClient client = new TcpClient("127.0.0.1", 13000))
+            {
+                BinaryFormatter formatter = new BinaryFormatter();
+                Assert.Equal(synorex.Handle, (IntPtr)formatter.Deserialize(client.GetStream()));
+                formatter.Serialize(client.GetStream(), new Point(1, 2)); // a point, where the tool window's handle belongs
+                serving.Join();
+            }
+            Assert.IsType<SerializationException>(refused);
         }
 
         [Fact]
@@ -114,7 +144,10 @@ namespace Tests
             Assert.InRange(perfMon.FsCpuPercent, 1, 100);
             Assert.InRange(perfMon.VsCpuPercent, 1, 100);
             Assert.True(perfMon.WorkingSetMb > 0 && perfMon.PrivateMemoryMb > 0);
+            bool timerReleased = false;
+            perfMon.SampleTimer.Disposed += (sender, e) => timerReleased = true;
             ((IDisposable)perfMon).Dispose();
+            Assert.True(timerReleased && perfMon.IsDisposed);
         }
     }
 }

@@ -46,7 +46,7 @@ public static partial class VSLabCore
             this.SetStyle(ControlStyles.AllPaintingInWmPaint, true);
         }
 
-        private sealed class HandleBinder : SerializationBinder
+        internal sealed class HandleBinder : SerializationBinder
         {
             public override Type BindToType(string assemblyName, string typeName)
             {
@@ -58,17 +58,23 @@ public static partial class VSLabCore
 
         protected override void OnHandleCreated(EventArgs e)
         {
+            base.OnHandleCreated(e);
             // open a client socket to receive the handle 
             TcpClient client = new TcpClient("127.0.0.1", 13000);
-            NetworkStream ns = client.GetStream();
-            BinaryFormatter formatter = new BinaryFormatter();
-            formatter.Binder = new HandleBinder();
-            target = (IntPtr)formatter.Deserialize(ns);// blocking receive
+            try
+            {
+                NetworkStream ns = client.GetStream();
+                BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Binder = new HandleBinder();
+                target = (IntPtr)formatter.Deserialize(ns);// blocking receive
 
-            formatter.Serialize(ns, this.Handle);
-            ns.Close();
-
-            client.Close();
+                formatter.Serialize(ns, this.Handle);
+                ns.Close();
+            }
+            finally
+            {
+                client.Close();
+            }
         }
 
         protected override void OnPaint(PaintEventArgs g)
@@ -222,6 +228,7 @@ public static partial class VSLabCore
             {
                 subclass.ReleaseHandle();
             }
+            base.Dispose();
         }
     }
 

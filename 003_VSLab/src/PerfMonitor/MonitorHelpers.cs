@@ -51,6 +51,8 @@ namespace PerfMonitor
                 this.@this.LastFsCpuTime = fs.TotalProcessorTime;
                 this.@this.PrivateMemoryMb = fs.PrivateMemorySize64 / (1024f * 1024f);
                 this.@this.WorkingSetMb = fs.WorkingSet64 / (1024f * 1024f);
+                vs.Dispose();
+                fs.Dispose();
                 return null;
             }
         }

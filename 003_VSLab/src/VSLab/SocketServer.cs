@@ -32,6 +32,7 @@ namespace VSLab
                 {
                     NetworkStream ns = client.GetStream();
                     BinaryFormatter formatter = new BinaryFormatter();
+                    formatter.Binder = new VSLabCore.SynorexToolWindow.HandleBinder();
                     formatter.Serialize(ns, handle);
                     synorex.target = (IntPtr)formatter.Deserialize(ns);
                 }

@@ -31,8 +31,11 @@ namespace VSLab.Shell {
             SelfRef = new Ref<PerfMonSynorex>(null);
             base.BackColor = Color.Black;
             LastSampleTime = DateTime.Now;
-            LastVsCpuTime = System.Diagnostics.Process.GetProcessById(VSLab.Environment.VSPID()).TotalProcessorTime;
-            LastFsCpuTime = System.Diagnostics.Process.GetCurrentProcess().TotalProcessorTime;
+            using (System.Diagnostics.Process vs = System.Diagnostics.Process.GetProcessById(VSLab.Environment.VSPID()), fs = System.Diagnostics.Process.GetCurrentProcess())
+            {
+                LastVsCpuTime = vs.TotalProcessorTime;
+                LastFsCpuTime = fs.TotalProcessorTime;
+            }
             Sampler = new MonitorHelpers.SampleUpdater { @this = this };
             SampleTimer = new System.Windows.Forms.Timer();
             SampleTimer.Interval = 1000;
@@ -65,6 +68,8 @@ namespace VSLab.Shell {
 
         void IDisposable.Dispose() {
             SampleTimer.Stop();
+            SampleTimer.Dispose();
+            base.Dispose();
         }
 
 
