@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -125,6 +126,34 @@ namespace Tests
             Assert.True(Host.Pump(() => plot.Timer.Enabled));
             plot.Device.Dispose();
             Assert.False(plot.Timer.Enabled);
+        }
+
+        [Fact]
+        public void EachFrameReleasesTheVertexBuffersItDrew()
+        {
+            Buffers made = new Buffers(plot.createVertexBuffer);
+            plot.createVertexBuffer = made;
+            Assert.Equal(21, Frame().Length);
+            Assert.Equal(21, made.All.Count);
+            Assert.All(made.All, vb => Assert.True(vb.Disposed));
+        }
+
+        class Buffers : Microsoft.FSharp.Core.OptimizedClosures.FastFunc2<Device, Vertex[], VertexBuffer>
+        {
+            readonly FastFunc<Device, FastFunc<Vertex[], VertexBuffer>> create;
+            public readonly List<VertexBuffer> All = new List<VertexBuffer>();
+            public Buffers(FastFunc<Device, FastFunc<Vertex[], VertexBuffer>> create) { this.create = create; }
+            public override VertexBuffer Invoke(Device dev, Vertex[] vertexes) { All.Add(FastFunc<Device, Vertex[]>.InvokeFast2(create, dev, vertexes)); return All.Last(); }
+        }
+
+        [Fact]
+        public void QuittingReleasesTheDeviceTheTimerAndTheControl()
+        {
+            bool device = false, timer = false;
+            plot.Device.Disposing += (sender, e) => device = true;
+            plot.Timer.Disposed += (sender, e) => timer = true;
+            Synorexs.Quit();
+            Assert.True(device && timer && plot.IsDisposed);
         }
 
         [Fact]

@@ -65,9 +65,10 @@ namespace Microsoft.DirectX.Direct3D
         public Cull CullMode;
     }
 
-    public class VertexBuffer
+    public class VertexBuffer : IDisposable
     {
         internal Array data;
+        public bool Disposed { get; private set; }
 
         public VertexBuffer(Type typeVertexType, int numVerts, Device device, Usage usage, VertexFormats vertexFormat, Pool pool)
         {
@@ -76,6 +77,12 @@ namespace Microsoft.DirectX.Direct3D
         public void SetData(object data, int lockAtOffset, LockFlags flags)
         {
             this.data = (Array)((Array)data).Clone();
+        }
+
+        public void Dispose()
+        {
+            data = null;
+            Disposed = true;
         }
     }
 

@@ -236,6 +236,7 @@ namespace Function3DClosures {
       PositionNormalColored[] data = System.Linq.Enumerable.ToArray(vertexes);
       VertexBuffer vb = FastFunc<Device, PositionNormalColored[]>.InvokeFast2<VertexBuffer>(this.@this.createVertexBuffer, dev, data);
       FastFunc<VertexBuffer, PrimitiveType>.InvokeFast4<int, Device, Unit>(this.@this.drawGrid, vb, PrimitiveType.LineList, data.Length / 2, dev);
+      vb.Dispose();
       return null;
     }
   }
@@ -511,6 +512,7 @@ namespace Function3DClosures {
         }
         VertexBuffer vb = FastFunc<Device, PositionNormalColored[]>.InvokeFast2<VertexBuffer>(s.createVertexBuffer, dev, data.ToArray());
         FastFunc<VertexBuffer, PrimitiveType>.InvokeFast4<int, Device, Unit>(s.drawGrid, vb, PrimitiveType.TriangleStrip, data.Count - 2, dev);
+        vb.Dispose();
       }
       return null;
     }

@@ -349,6 +349,10 @@ namespace VSLab.Chart3D
       void System.IDisposable.Dispose()
       {
         this.Timer.Stop();
+        if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Device>(dev, null))
+          dev.Dispose();
+        this.Timer.Dispose();
+        base.Dispose();
       }
     }
 }
