@@ -350,13 +350,14 @@ public static partial class VSLabAddin
             return;
           case "VSLabAddin+Addin.SendTo":
           {
-            if (!isConnected || hostApplication.ActiveDocument == null || hostApplication.ActiveWindow.Project == null
-              || !string.Equals(global::System.IO.Path.GetExtension(hostApplication.ActiveWindow.Project.FileName), ".fsharpp"))
+            global::EnvDTE.Document document = isConnected ? hostApplication.ActiveDocument : null;
+            global::EnvDTE.Project project = document == null ? null : hostApplication.ActiveWindow.Project;
+            if (project == null || !string.Equals(global::System.IO.Path.GetExtension(project.FileName), ".fsharpp"))
             {
               statusOpt = global::EnvDTE.vsCommandStatus.vsCommandStatusInvisible;
               return;
             }
-            global::EnvDTE.TextSelection selection = (global::EnvDTE.TextSelection)hostApplication.ActiveDocument.Selection;
+            global::EnvDTE.TextSelection selection = (global::EnvDTE.TextSelection)document.Selection;
             statusOpt = selection.Text.Length > 0 ? available : global::EnvDTE.vsCommandStatus.vsCommandStatusUnsupported;
             return;
           }
