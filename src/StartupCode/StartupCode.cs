@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 
-namespace h.i
+namespace StartupCode
 {
     /// <summary>
     /// Registers the function which builds the packages' synorexs.

@@ -29,22 +29,22 @@ namespace VSLab
 
         static Environment()
         {
-            RuntimeHelpers.RunClassConstructor(typeof(h.i.Environment).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(StartupCode.Environment).TypeHandle);
         }
 
         public static string CommonVSLabApplicationData
         {
-            get { return h.i.Environment.RoamingAppDataPath; }
+            get { return StartupCode.Environment.RoamingAppDataPath; }
         }
 
         public static string VSLabUserDataDir
         {
-            get { return h.i.Environment.UserDataRoot; }
+            get { return StartupCode.Environment.UserDataRoot; }
         }
 
         public static List<UserControl> LoadedControls
         {
-            get { return h.i.Environment.LoadedControls; }
+            get { return StartupCode.Environment.LoadedControls; }
         }
 
         /// <summary>The folder VSLab.dll lies in, ending with a separator.</summary>

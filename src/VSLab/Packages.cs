@@ -25,22 +25,22 @@ namespace VSLab
 
         public static string InstallDir
         {
-            get { return h.i.Packages.InstallDir; }
+            get { return StartupCode.Packages.InstallDir; }
         }
 
         public static string GlobalPackageDir
         {
-            get { return h.i.Packages.InstallPackagesDir; }
+            get { return StartupCode.Packages.InstallPackagesDir; }
         }
 
         public static string UserPackageDir
         {
-            get { return h.i.Packages.UserPackagesDir; }
+            get { return StartupCode.Packages.UserPackagesDir; }
         }
 
         public static Dictionary<string, bool> PackageStates
         {
-            get { return h.i.Packages.PackageStates; }
+            get { return StartupCode.Packages.PackageStates; }
         }
 
         internal static Type[] PackageTypes(Assembly assembly)

@@ -193,7 +193,7 @@ namespace VSLab
     {
         static Synorexs()
         {
-            RuntimeHelpers.RunClassConstructor(typeof(h.i.Synorexs).TypeHandle);
+            RuntimeHelpers.RunClassConstructor(typeof(StartupCode.Synorexs).TypeHandle);
         }
 
         /// <summary>Sends Visual Studio the names of the synorexs whose tool window is hidden.</summary>
