@@ -34,11 +34,11 @@ public static partial class VSLabAddin
 
   /// <summary>Sends the start-up script to F# Interactive.</summary>
   [Serializable]
-  internal class u : FastFunc<Unit, Unit>
+  internal class InitHandler : FastFunc<Unit, Unit>
   {
     public Addin @this;
 
-    public u(Addin @this)
+    public InitHandler(Addin @this)
     {
       this.@this = @this;
     }
@@ -53,11 +53,11 @@ public static partial class VSLabAddin
 
   /// <summary>OnAddInsUpdate: nothing to do.</summary>
   [Serializable]
-  internal class n : FastFunc<Unit, Unit>
+  internal class AddInsUpdateHandler : FastFunc<Unit, Unit>
   {
     public Addin @this;
 
-    public n(Addin @this)
+    public AddInsUpdateHandler(Addin @this)
     {
       this.@this = @this;
     }
@@ -70,18 +70,17 @@ public static partial class VSLabAddin
 
   /// <summary>OnConnection: registers the commands, puts them on the VSLab bar, shows the splash and starts VSLab in F# Interactive.</summary>
   [Serializable]
-  internal class p : Microsoft.FSharp.Core.OptimizedClosures.FastFunc2<object, object, Unit>
+  internal class ConnectHandler : Microsoft.FSharp.Core.OptimizedClosures.FastFunc2<object, object, Unit>
   {
     public Addin @this;
 
-    public p(Addin @this)
+    public ConnectHandler(Addin @this)
     {
       this.@this = @this;
     }
 
     public override Unit Invoke(object app, object addInInstance)
     {
-      Addin @this = this.@this;
       @this.hostApplication = (DTE2)app;
       @this.addIn = (AddIn)addInInstance;
       Commands2 commands = (Commands2)@this.hostApplication.Commands;

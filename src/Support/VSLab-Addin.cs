@@ -299,16 +299,16 @@ public static partial class VSLabAddin
       commandBarControl = null;
       scriptSender = new ScriptSender(this);
       isReady = false;
-      initHandler = new u(this);
+      initHandler = new InitHandler(this);
       isConnected = false;
       startupScript = "#light\nlet ___VS_PID = "
         + global::System.Diagnostics.Process.GetCurrentProcess().Id.ToString()
         + ";;\n#use @\""
         + VSLabAddin.fetchVSLabDir()
         + "vslabstartup.fsx\"";
-      addInsUpdateHandler = new n(this);
+      addInsUpdateHandler = new AddInsUpdateHandler(this);
       splashStarter = new SplashStarter();
-      connectHandler = new p(this);
+      connectHandler = new ConnectHandler(this);
     }
 
     void global::Extensibility.IDTExtensibility2.OnBeginShutdown(ref global::System.Array args)
