@@ -3,7 +3,7 @@ namespace LightweightControls {
     /// <summary>
     /// Moves the item at index to the end and restores the heap order of the items before the end.
     /// </summary>
-    public void aa(int index) {
+    public void MoveToEnd(int index) {
       int last = items.Count - 1;
       Swap(index, last);
       int current = index;

@@ -9,10 +9,9 @@ namespace LightweightControls {
     internal System.Collections.Generic.List<AnimeTask> items;
 
     public AnimeHeap() {
-      AnimeHeap heap = this;
-      heap.selfReference = new Microsoft.FSharp.Core.FSharpRef<AnimeHeap>(null);
-      heap.items = new System.Collections.Generic.List<AnimeTask>();
-      heap.selfReference.contents = heap;
+      selfReference = new Microsoft.FSharp.Core.FSharpRef<AnimeHeap>(null);
+      items = new System.Collections.Generic.List<AnimeTask>();
+      selfReference.contents = this;
     }
 
     public int Count {
@@ -37,10 +36,9 @@ namespace LightweightControls {
     }
 
     public Microsoft.FSharp.Core.FSharpOption<AnimeTask> Remove() {
-      int count = items.Count;
-      if (count != 0) {
+      if (items.Count != 0) {
         AnimeTask top = items[0];
-        aa(0);
+        MoveToEnd(0);
         items.RemoveAt(items.Count - 1);
         return new Microsoft.FSharp.Core.FSharpOption<AnimeTask>(top);
       }
@@ -50,7 +48,7 @@ namespace LightweightControls {
     public bool Remove(AnimeTask el) {
       int index = items.IndexOf(el);
       if (index != -1) {
-        aa(index);
+        MoveToEnd(index);
         items.RemoveAt(items.Count - 1);
         return true;
       }
