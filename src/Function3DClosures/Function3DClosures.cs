@@ -309,7 +309,7 @@ namespace Function3DClosures {
       public Function3DSynorex @this;
       public GridRow(Function3DSynorex @this) : base() { this.@this = @this; }
       public override List<Vector3> Invoke(int i) {
-        float fraction = ((float)i) / ((float)this.@this.num_seg);
+        float fraction = (float)i / this.@this.num_seg;
         FastFunc<Vector3, Vector3> cl = this.@this.mulv_float.Invoke(fraction);
         return new List<Vector3>._Cons(cl.Invoke(this.@this.oy), new List<Vector3>._Cons(this.@this.ox + cl.Invoke(this.@this.oy), new List<Vector3>._Cons(cl.Invoke(this.@this.ox), new List<Vector3>._Cons(this.@this.oy + cl.Invoke(this.@this.ox), List<Vector3>.uniq_Empty))));
       }
@@ -576,13 +576,13 @@ namespace Function3DClosures {
       public System.Timers.Timer eventTarget;
       public TimerElapsedEvent(System.Timers.Timer eventTarget) : base() { this.eventTarget = eventTarget; }
       public void AddHandler(ElapsedEventHandler handler) {
-        eventTarget.Elapsed += (ElapsedEventHandler)handler;
+        eventTarget.Elapsed += handler;
       }
       public void RemoveHandler(ElapsedEventHandler handler) {
-        eventTarget.Elapsed -= (ElapsedEventHandler)handler;
+        eventTarget.Elapsed -= handler;
       }
       public void Add(FastFunc<ElapsedEventArgs, Unit> callback) {
-        eventTarget.Elapsed += (ElapsedEventHandler)new ElapsedEventHandler(new TimerElapsedHandler(callback).Invoke);
+        eventTarget.Elapsed += new ElapsedEventHandler(new TimerElapsedHandler(callback).Invoke);
       }
     }
     [Serializable()]

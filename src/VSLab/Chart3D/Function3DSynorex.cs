@@ -95,78 +95,77 @@ namespace VSLab.Chart3D
       // Constructor
       public Function3DSynorex()
       {
-        Function3DSynorex objself = this;
-        objself.self = new Ref<Function3DSynorex>(null);
-        objself.axisColor = new Ref<Color>(Color.White);
-        objself.background = new Ref<Color>(Color.Black);
-        objself.myFn = new Ref<FastFunc<double,
+        self = new Ref<Function3DSynorex>(null);
+        axisColor = new Ref<Color>(Color.White);
+        background = new Ref<Color>(Color.Black);
+        myFn = new Ref<FastFunc<double,
                                        FastFunc<Tuple<double, double>, double>>>(
             new Function3DClosures.DefaultFunction());
-        objself.make_sigmoid1 = new Function3DClosures.MapRange();
-        objself.gettickcount = new Function3DClosures.TickCount();
-        objself.M_PI = 3.141592653589793;
-        objself.mkVertex = new Function3DClosures.MakeVertex();
-        objself.zero = objself.mkVertex.Invoke(new Tuple<double,double,double>(0.0, 0.0, 0.0));
-        objself.ox = objself.mkVertex.Invoke(new Tuple<double,double,double>(1.0, 0.0, 0.0));
-        objself.oy = objself.mkVertex.Invoke(new Tuple<double,double,double>(0.0, 1.0, 0.0));
-        objself.oz = objself.mkVertex.Invoke(new Tuple<double,double,double>(0.0, 0.0, 1.0));
-        objself.mulv_float = new Function3DClosures.ScaleVector();
-        objself.vertexFromHalfRaw = new Function3DClosures.VertexFromHalfRaw(objself);
-        objself.defaultZeroVertex = new Function3DClosures.DefaultZeroVertex(objself);
-        objself.rotAroundAxis = new Function3DClosures.RotateAroundAxis();
-        objself.default_colorFromZ = new Function3DClosures.DefaultColorFromZ();
-        objself.defaultPP = new Function3DClosures.DefaultPresentParameters();
-        objself.setupDevice = new Function3DClosures.SetupDevice(objself);
-        objself.setScene = new Function3DClosures.SetScene();
-        objself.fillColor = new Function3DClosures.FillColor();
-        objself.fillData = new Function3DClosures.FillData(objself);
-        objself.drawScene = new Function3DClosures.DrawSceneFunction();
-        objself.drawSurface1 = new Function3DClosures.DrawSurface1();
-        objself.createVertexBuffer = new Function3DClosures.CreateVertexBuffer();
-        objself.drawGrid = new Function3DClosures.DrawGrid();
-        objself.translateFromR = new Function3DClosures.TranslateFromR(objself);
-        objself.translateFromXYZ = new Function3DClosures.TranslateFromXYZ(objself);
-        objself.MakeIndexSequence = new Function3DClosures.MakeIndexSequence(objself);
-        objself.mis_1 = new Function3DClosures.MakeIndexSequences(objself);
-        objself.applyEvent = new Function3DClosures.ApplyEvent(objself);
-        objself.handleKeys = new Function3DClosures.HandleKeys(objself);
-        objself.num_seg = 6;
+        make_sigmoid1 = new Function3DClosures.MapRange();
+        gettickcount = new Function3DClosures.TickCount();
+        M_PI = Math.PI;
+        mkVertex = new Function3DClosures.MakeVertex();
+        zero = mkVertex.Invoke(new Tuple<double,double,double>(0.0, 0.0, 0.0));
+        ox = mkVertex.Invoke(new Tuple<double,double,double>(1.0, 0.0, 0.0));
+        oy = mkVertex.Invoke(new Tuple<double,double,double>(0.0, 1.0, 0.0));
+        oz = mkVertex.Invoke(new Tuple<double,double,double>(0.0, 0.0, 1.0));
+        mulv_float = new Function3DClosures.ScaleVector();
+        vertexFromHalfRaw = new Function3DClosures.VertexFromHalfRaw(this);
+        defaultZeroVertex = new Function3DClosures.DefaultZeroVertex(this);
+        rotAroundAxis = new Function3DClosures.RotateAroundAxis();
+        default_colorFromZ = new Function3DClosures.DefaultColorFromZ();
+        defaultPP = new Function3DClosures.DefaultPresentParameters();
+        setupDevice = new Function3DClosures.SetupDevice(this);
+        setScene = new Function3DClosures.SetScene();
+        fillColor = new Function3DClosures.FillColor();
+        fillData = new Function3DClosures.FillData(this);
+        drawScene = new Function3DClosures.DrawSceneFunction();
+        drawSurface1 = new Function3DClosures.DrawSurface1();
+        createVertexBuffer = new Function3DClosures.CreateVertexBuffer();
+        drawGrid = new Function3DClosures.DrawGrid();
+        translateFromR = new Function3DClosures.TranslateFromR(this);
+        translateFromXYZ = new Function3DClosures.TranslateFromXYZ(this);
+        MakeIndexSequence = new Function3DClosures.MakeIndexSequence(this);
+        mis_1 = new Function3DClosures.MakeIndexSequences(this);
+        applyEvent = new Function3DClosures.ApplyEvent(this);
+        handleKeys = new Function3DClosures.HandleKeys(this);
+        num_seg = 6;
         FastFunc<int, FastFunc<int, FastFunc<FastFunc<int, List<Vector3>>, List<List<Vector3>>>>> rangeMap =
-            (FastFunc<int, FastFunc<int, FastFunc<FastFunc<int, List<Vector3>>, List<List<Vector3>>>>>)objself.make_sigmoid1.Specialize<List<Vector3>>();
+            (FastFunc<int, FastFunc<int, FastFunc<FastFunc<int, List<Vector3>>, List<List<Vector3>>>>>)make_sigmoid1.Specialize<List<Vector3>>();
         List<List<Vector3>> rows = FastFunc<int, int>.InvokeFast3<FastFunc<int, List<Vector3>>, List<List<Vector3>>>(
-            rangeMap, 0, objself.num_seg, new Function3DClosures.GridRow(objself));
-        objself.vertexes = Microsoft.FSharp.Primitives.Basics.List.concat<List<List<Vector3>>, Vector3>(rows);
-        objself.colored_vertexes = objself.vertexes.Map<CustomVertex.PositionNormalColored>(objself.vertexFromHalfRaw.Invoke(Color.Gray));
-        objself.zeroToXYCross = new Function3DClosures.ZeroToXYCross(objself);
-        objself.green_vertexes = objself.zeroToXYCross.Invoke(null);
-        objself.snd_2 = new Function3DClosures.Snd2(objself);
-        objself.fst_2 = new Function3DClosures.Fst2(objself);
-        objself.snd_1 = new Function3DClosures.Snd1();
-        objself.fst_1 = new Function3DClosures.Fst1();
-        objself.calcMinMax = new Function3DClosures.CalcMinMax();
-        objself.colorFromZ_2 = new Function3DClosures.ColorFromZ2(objself);
-        objself.fromXYZ_2 = new Function3DClosures.FromXYZ2(objself);
-        objself.colorFromZ_1 = new Function3DClosures.ColorFromZ1(objself);
-        objself.fromXYZ_1 = new Function3DClosures.FromXYZ1(objself);
-        objself.rand_of_fg_sets = new Function3DClosures.RandOfFgSets();
-        objself.rand_fg_sets = new Function3DClosures.RandFgSets(objself);
-        objself.fset = new Ref<Tuple<double[,], double[,]>>(objself.rand_fg_sets.Invoke(new Tuple<int, int>(20, 20)));
-        objself.f_2 = new Function3DClosures.F2();
-        objself.f_1 = new Function3DClosures.F1(objself);
-        objself.drawSurface = new Function3DClosures.DrawSurface(objself);
-        objself.sig_params = new Ref<Tuple<double, double>>(new Tuple<double, double>(0.0, 1.5));
-        objself.sigmoid = new Function3DClosures.Sigmoid(objself);
-        objself.interpolate = new Function3DClosures.Interpolate(objself);
-        objself.surface = new Function3DClosures.Surface(objself);
-        objself.eventPair = IEventModule.create<double>();
-        objself.timer = new System.Timers.Timer(50.0);
-        objself.pp = objself.defaultPP.Invoke(null);
-        objself.current_viewpoint = new view(Matrix.RotationYawPitchRoll(0.0f, 0.0f, 0.0f),
-            FastFunc<float, Vector3>.InvokeFast2<Vector3>(objself.mulv_float, 0.5f, objself.ox + objself.oy + objself.oz),
+            rangeMap, 0, num_seg, new Function3DClosures.GridRow(this));
+        vertexes = Microsoft.FSharp.Primitives.Basics.List.concat<List<List<Vector3>>, Vector3>(rows);
+        colored_vertexes = vertexes.Map<CustomVertex.PositionNormalColored>(vertexFromHalfRaw.Invoke(Color.Gray));
+        zeroToXYCross = new Function3DClosures.ZeroToXYCross(this);
+        green_vertexes = zeroToXYCross.Invoke(null);
+        snd_2 = new Function3DClosures.Snd2(this);
+        fst_2 = new Function3DClosures.Fst2(this);
+        snd_1 = new Function3DClosures.Snd1();
+        fst_1 = new Function3DClosures.Fst1();
+        calcMinMax = new Function3DClosures.CalcMinMax();
+        colorFromZ_2 = new Function3DClosures.ColorFromZ2(this);
+        fromXYZ_2 = new Function3DClosures.FromXYZ2(this);
+        colorFromZ_1 = new Function3DClosures.ColorFromZ1(this);
+        fromXYZ_1 = new Function3DClosures.FromXYZ1(this);
+        rand_of_fg_sets = new Function3DClosures.RandOfFgSets();
+        rand_fg_sets = new Function3DClosures.RandFgSets(this);
+        fset = new Ref<Tuple<double[,], double[,]>>(rand_fg_sets.Invoke(new Tuple<int, int>(20, 20)));
+        f_2 = new Function3DClosures.F2();
+        f_1 = new Function3DClosures.F1(this);
+        drawSurface = new Function3DClosures.DrawSurface(this);
+        sig_params = new Ref<Tuple<double, double>>(new Tuple<double, double>(0.0, 1.5));
+        sigmoid = new Function3DClosures.Sigmoid(this);
+        interpolate = new Function3DClosures.Interpolate(this);
+        surface = new Function3DClosures.Surface(this);
+        eventPair = IEventModule.create<double>();
+        timer = new System.Timers.Timer(50.0);
+        pp = defaultPP.Invoke(null);
+        current_viewpoint = new view(Matrix.RotationYawPitchRoll(0.0f, 0.0f, 0.0f),
+            FastFunc<float, Vector3>.InvokeFast2<Vector3>(mulv_float, 0.5f, ox + oy + oz),
             2.0);
-        objself.lastMouseDown = new Ref<Option<MouseEventArgs>>(null);
-        objself.appName = "VSLab 3D function";
-        objself.self.contents = objself;
+        lastMouseDown = new Ref<Option<MouseEventArgs>>(null);
+        appName = "VSLab 3D function";
+        self.contents = this;
       }
 
       public string Name
@@ -182,18 +181,15 @@ namespace VSLab.Chart3D
             this.SynorexHandle,
             CreateFlags.SoftwareVertexProcessing, pp);
         this.SetStyle(ControlStyles.Opaque | ControlStyles.AllPaintingInWmPaint, true);
-        System.Timers.Timer event1 = timer;
-        IEvent<ElapsedEventArgs> elapsed = new Function3DClosures.TimerElapsedEvent(event1);
+        IEvent<ElapsedEventArgs> elapsed = new Function3DClosures.TimerElapsedEvent(timer);
         elapsed.Add(new Function3DClosures.RefreshOnElapsed(this));
-        Device event2 = dev;
-        IEvent<System.EventArgs> disposing = new Function3DClosures.DeviceDisposingEvent(event2);
+        IEvent<System.EventArgs> disposing = new Function3DClosures.DeviceDisposingEvent(dev);
         disposing.Add(new Function3DClosures.DisposeTimer(this));
         FastFunc<Device, Function3DSynorex>.InvokeFast2<Unit>(this.drawScene, dev, this);
-        IEvent<double> event3 = eventPair.Item2;
-        event3.Add(new Function3DClosures.UpdateTitle(this));
-        event3.Add(new Function3DClosures.UpdateFunction(this));
-        event3.Add(new Function3DClosures.SetRenderState(this));
-        event3.Add(new Function3DClosures.HandleKeysOnDraw(this));
+        DrawScene.Add(new Function3DClosures.UpdateTitle(this));
+        DrawScene.Add(new Function3DClosures.UpdateFunction(this));
+        DrawScene.Add(new Function3DClosures.SetRenderState(this));
+        DrawScene.Add(new Function3DClosures.HandleKeysOnDraw(this));
         timer.Start();
       }
 
@@ -316,10 +312,8 @@ namespace VSLab.Chart3D
             deltaxy = new Tuple<int, int>(0, 0);
             break;
         }
-        int delta_x = deltaxy.Item1;
-        int delta_y = deltaxy.Item2;
         FastFunc<view, moveEvent>.InvokeFast2<Unit>(this.applyEvent,
-          this.current_viewpoint, new moveEvent(delta_x, delta_y, (int)e.KeyCode, (int)e.Modifiers));
+          this.current_viewpoint, new moveEvent(deltaxy.Item1, deltaxy.Item2, (int)e.KeyCode, (int)e.Modifiers));
 
       }
 
@@ -332,10 +326,8 @@ namespace VSLab.Chart3D
       {
         if (!LanguagePrimitives.HashCompare.GenericEqualityIntrinsic<Device>(dev, null))
         {
-          Tuple<FastFunc<double, Unit>, IEvent<double>> pair = eventPair;
-          FastFunc<double, Unit> evtFn = pair.Item1;
           FastFunc<Device, PresentParameters>.InvokeFast4<Function3DSynorex,
-              FastFunc<Unit, Unit>, Unit>(fillData, dev, pp, this, new Function3DClosures.RaiseDrawScene(this, evtFn));
+              FastFunc<Unit, Unit>, Unit>(fillData, dev, pp, this, new Function3DClosures.RaiseDrawScene(this, eventPair.Item1));
         }
       }
 
