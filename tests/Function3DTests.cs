@@ -159,7 +159,7 @@ namespace Tests
         [Fact]
         public void TheIndexSequencesCoverTheGridInStrips()
         {
-            var strips = FastFunc<int, int>.InvokeFast2(plot.mis_1, 4, 3).ToArray();
+            var strips = FastFunc<int, int>.InvokeFast2(plot.makeIndexSequences, 4, 3).ToArray();
             Assert.Equal(3, strips.Length);
             Assert.All(strips, s => Assert.Equal(6, s.Count()));
             Assert.Equal(new[] { Tuple.Create(1, 0), Tuple.Create(2, 0), Tuple.Create(1, 1), Tuple.Create(2, 1), Tuple.Create(1, 2), Tuple.Create(2, 2) }, strips[1]);

@@ -151,7 +151,7 @@ namespace Function3DClosures {
       FastFunc<Color, Device>.InvokeFast2<Unit>(synorex.fillColor, synorex.background.contents, dev);
       dev.BeginScene();
       FastFunc<List<PositionNormalColored>, Device>.InvokeFast2<Unit>(synorex.translateFromR, synorex.colored_vertexes, dev);
-      FastFunc<List<PositionNormalColored>, Device>.InvokeFast2<Unit>(synorex.translateFromXYZ, synorex.green_vertexes, dev);
+      FastFunc<List<PositionNormalColored>, Device>.InvokeFast2<Unit>(synorex.translateFromXYZ, synorex.axis_vertexes, dev);
       draw.Invoke(null);
       dev.EndScene();
       dev.Present();
@@ -193,7 +193,7 @@ namespace Function3DClosures {
   }
   /// <summary>The render states a surface is drawn with.</summary>
   [Serializable()]
-  internal class DrawSurface1 : FastFunc<Device, Unit> {
+  internal class SurfaceRenderStates : FastFunc<Device, Unit> {
     public override Unit Invoke(Device dev) {
       dev.RenderState.Lighting = false;
       dev.RenderState.CullMode = Cull.None;
@@ -258,7 +258,7 @@ namespace Function3DClosures {
     public override List<Tuple<int, int>> Invoke(int i, int m) {
       System.Collections.Generic.List<List<Tuple<int, int>>> steps = new System.Collections.Generic.List<List<Tuple<int, int>>>();
       for (int j = 0; j < m; j++) {
-        steps.Add(FastFunc<int, int>.InvokeFast2<List<Tuple<int, int>>>(this.@this.f_2, i, j));
+        steps.Add(FastFunc<int, int>.InvokeFast2<List<Tuple<int, int>>>(this.@this.stripStep, i, j));
       }
       return Microsoft.FSharp.Primitives.Basics.List.concat<System.Collections.Generic.List<List<Tuple<int, int>>>, Tuple<int, int>>(steps);
     }
@@ -330,32 +330,32 @@ namespace Function3DClosures {
   }
   /// <summary>fst and snd of a pair.</summary>
   [Serializable()]
-  internal class Fst1 : TypeFunc {
-    public override object Specialize<T>() { return new Fst1<T>(); }
+  internal class Fst : TypeFunc {
+    public override object Specialize<T>() { return new Fst<T>(); }
   }
   [Serializable()]
-  internal class Fst1<T> : FastFunc<Tuple<T, T>, T> {
+  internal class Fst<T> : FastFunc<Tuple<T, T>, T> {
     public override T Invoke(Tuple<T, T> pair) { return pair.Item1; }
   }
   [Serializable()]
-  internal class Snd1 : TypeFunc {
-    public override object Specialize<T>() { return new Snd1<T>(); }
+  internal class Snd : TypeFunc {
+    public override object Specialize<T>() { return new Snd<T>(); }
   }
   [Serializable()]
-  internal class Snd1<T> : FastFunc<Tuple<T, T>, T> {
+  internal class Snd<T> : FastFunc<Tuple<T, T>, T> {
     public override T Invoke(Tuple<T, T> pair) { return pair.Item2; }
   }
-  /// <summary>The x (fst) and y (snd) of the sample grid fset at (i, j).</summary>
+  /// <summary>The x and y of the sample grid fset at (i, j).</summary>
   [Serializable()]
-  internal class Fst2 : TypeFunc {
+  internal class GridX : TypeFunc {
     public Function3DSynorex @this;
-    public Fst2(Function3DSynorex @this) : base() { this.@this = @this; }
+    public GridX(Function3DSynorex @this) : base() { this.@this = @this; }
     public override object Specialize<T>() { return new GridValue<T>(this.@this, true); }
   }
   [Serializable()]
-  internal class Snd2 : TypeFunc {
+  internal class GridY : TypeFunc {
     public Function3DSynorex @this;
-    public Snd2(Function3DSynorex @this) : base() { this.@this = @this; }
+    public GridY(Function3DSynorex @this) : base() { this.@this = @this; }
     public override object Specialize<T>() { return new GridValue<T>(this.@this, false); }
   }
   [Serializable()]
@@ -384,86 +384,86 @@ namespace Function3DClosures {
   }
   /// <summary>The colour of a height z on the colour scale.</summary>
   [Serializable()]
-  internal class ColorFromZ1 : TypeFunc {
+  internal class ColorFromZ : TypeFunc {
     public Function3DSynorex @this;
-    public ColorFromZ1(Function3DSynorex @this) : base() { this.@this = @this; }
-    public override object Specialize<T>() { return new ColorFromZ1<T>(this.@this); }
+    public ColorFromZ(Function3DSynorex @this) : base() { this.@this = @this; }
+    public override object Specialize<T>() { return new ColorFromZ<T>(this.@this); }
   }
   [Serializable()]
-  internal class ColorFromZ1<T> : FastFunc<T, Color> {
+  internal class ColorFromZ<T> : FastFunc<T, Color> {
     public Function3DSynorex @this;
-    public ColorFromZ1(Function3DSynorex @this) : base() { this.@this = @this; }
+    public ColorFromZ(Function3DSynorex @this) : base() { this.@this = @this; }
     public override Color Invoke(T z) { return this.@this.default_colorFromZ.Invoke(Convert.ToDouble(z)); }
   }
   /// <summary>The colour of a height z between min and max: min at the scale's start, max at its end.</summary>
   [Serializable()]
-  internal class ColorFromZ2 : TypeFunc {
+  internal class ScaledColorFromZ : TypeFunc {
     public Function3DSynorex @this;
-    public ColorFromZ2(Function3DSynorex @this) : base() { this.@this = @this; }
-    public override object Specialize<T>() { return new ColorFromZ2<T>(this.@this); }
+    public ScaledColorFromZ(Function3DSynorex @this) : base() { this.@this = @this; }
+    public override object Specialize<T>() { return new ScaledColorFromZ<T>(this.@this); }
   }
   [Serializable()]
-  internal class ColorFromZ2<T> : Microsoft.FSharp.Core.OptimizedClosures.FastFunc2<Tuple<T, T>, T, Color> {
+  internal class ScaledColorFromZ<T> : Microsoft.FSharp.Core.OptimizedClosures.FastFunc2<Tuple<T, T>, T, Color> {
     public Function3DSynorex @this;
-    public ColorFromZ2(Function3DSynorex @this) : base() { this.@this = @this; }
+    public ScaledColorFromZ(Function3DSynorex @this) : base() { this.@this = @this; }
     public override Color Invoke(Tuple<T, T> minMax, T z) {
-      double min = Convert.ToDouble(((FastFunc<Tuple<T, T>, T>)this.@this.fst_1.Specialize<T>()).Invoke(minMax));
-      double max = Convert.ToDouble(((FastFunc<Tuple<T, T>, T>)this.@this.snd_1.Specialize<T>()).Invoke(minMax));
+      double min = Convert.ToDouble(((FastFunc<Tuple<T, T>, T>)this.@this.fst.Specialize<T>()).Invoke(minMax));
+      double max = Convert.ToDouble(((FastFunc<Tuple<T, T>, T>)this.@this.snd.Specialize<T>()).Invoke(minMax));
       double scaled = max > min ? (Convert.ToDouble(z) - min) / (max - min) : 0.5;
-      return ((FastFunc<double, Color>)this.@this.colorFromZ_1.Specialize<double>()).Invoke(scaled);
+      return ((FastFunc<double, Color>)this.@this.colorFromZ.Specialize<double>()).Invoke(scaled);
     }
   }
   /// <summary>The point (x, y, z).</summary>
   [Serializable()]
-  internal class FromXYZ1 : TypeFunc {
+  internal class PointFromXYZ : TypeFunc {
     public Function3DSynorex @this;
-    public FromXYZ1(Function3DSynorex @this) : base() { this.@this = @this; }
-    public override object Specialize<T>() { return new FromXYZ1<T>(this.@this); }
+    public PointFromXYZ(Function3DSynorex @this) : base() { this.@this = @this; }
+    public override object Specialize<T>() { return new PointFromXYZ<T>(this.@this); }
   }
   [Serializable()]
-  internal class FromXYZ1<T> : FastFunc<Tuple<T, T, T>, Vector3> {
+  internal class PointFromXYZ<T> : FastFunc<Tuple<T, T, T>, Vector3> {
     public Function3DSynorex @this;
-    public FromXYZ1(Function3DSynorex @this) : base() { this.@this = @this; }
+    public PointFromXYZ(Function3DSynorex @this) : base() { this.@this = @this; }
     public override Vector3 Invoke(Tuple<T, T, T> xyz) {
       return this.@this.mkVertex.Invoke(new Tuple<double, double, double>(Convert.ToDouble(xyz.Item1), Convert.ToDouble(xyz.Item2), Convert.ToDouble(xyz.Item3)));
     }
   }
   /// <summary>The vertex at (x, y, z), coloured by z between min and max.</summary>
   [Serializable()]
-  internal class FromXYZ2 : TypeFunc {
+  internal class VertexFromXYZ : TypeFunc {
     public Function3DSynorex @this;
-    public FromXYZ2(Function3DSynorex @this) : base() { this.@this = @this; }
-    public override object Specialize<T>() { return new FromXYZ2<T>(this.@this); }
+    public VertexFromXYZ(Function3DSynorex @this) : base() { this.@this = @this; }
+    public override object Specialize<T>() { return new VertexFromXYZ<T>(this.@this); }
   }
   [Serializable()]
-  internal class FromXYZ2<T> : Microsoft.FSharp.Core.OptimizedClosures.FastFunc2<Tuple<T, T>, Tuple<T, T, T>, PositionNormalColored> {
+  internal class VertexFromXYZ<T> : Microsoft.FSharp.Core.OptimizedClosures.FastFunc2<Tuple<T, T>, Tuple<T, T, T>, PositionNormalColored> {
     public Function3DSynorex @this;
-    public FromXYZ2(Function3DSynorex @this) : base() { this.@this = @this; }
+    public VertexFromXYZ(Function3DSynorex @this) : base() { this.@this = @this; }
     public override PositionNormalColored Invoke(Tuple<T, T> minMax, Tuple<T, T, T> xyz) {
-      Color color = FastFunc<Tuple<T, T>, T>.InvokeFast2<Color>((FastFunc<Tuple<T, T>, FastFunc<T, Color>>)this.@this.colorFromZ_2.Specialize<T>(), minMax, xyz.Item3);
-      Vector3 position = ((FastFunc<Tuple<T, T, T>, Vector3>)this.@this.fromXYZ_1.Specialize<T>()).Invoke(xyz);
+      Color color = FastFunc<Tuple<T, T>, T>.InvokeFast2<Color>((FastFunc<Tuple<T, T>, FastFunc<T, Color>>)this.@this.scaledColorFromZ.Specialize<T>(), minMax, xyz.Item3);
+      Vector3 position = ((FastFunc<Tuple<T, T, T>, Vector3>)this.@this.pointFromXYZ.Specialize<T>()).Invoke(xyz);
       return FastFunc<Color, Vector3>.InvokeFast2<PositionNormalColored>(this.@this.vertexFromHalfRaw, color, position);
     }
   }
   /// <summary>The i-th of n evenly spaced coordinates from 0 to 1.</summary>
   [Serializable()]
-  internal class RandOfFgSets : Microsoft.FSharp.Core.OptimizedClosures.FastFunc2<int, int, double> {
+  internal class EvenOfFgSets : Microsoft.FSharp.Core.OptimizedClosures.FastFunc2<int, int, double> {
     public override double Invoke(int n, int i) {
       return i / (n - 1.0);
     }
   }
   /// <summary>The x and y coordinates of an n by m grid over the unit square.</summary>
   [Serializable()]
-  internal class RandFgSets : FastFunc<Tuple<int, int>, Tuple<double[,], double[,]>> {
+  internal class EvenFgSets : FastFunc<Tuple<int, int>, Tuple<double[,], double[,]>> {
     public Function3DSynorex @this;
-    public RandFgSets(Function3DSynorex @this) : base() { this.@this = @this; }
+    public EvenFgSets(Function3DSynorex @this) : base() { this.@this = @this; }
     public override Tuple<double[,], double[,]> Invoke(Tuple<int, int> size) {
       int n = size.Item1, m = size.Item2;
       double[,] xs = new double[n, m], ys = new double[n, m];
       for (int i = 0; i < n; i++) {
         for (int j = 0; j < m; j++) {
-          xs[i, j] = FastFunc<int, int>.InvokeFast2<double>(this.@this.rand_of_fg_sets, n, i);
-          ys[i, j] = FastFunc<int, int>.InvokeFast2<double>(this.@this.rand_of_fg_sets, m, j);
+          xs[i, j] = FastFunc<int, int>.InvokeFast2<double>(this.@this.even_of_fg_sets, n, i);
+          ys[i, j] = FastFunc<int, int>.InvokeFast2<double>(this.@this.even_of_fg_sets, m, j);
         }
       }
       return new Tuple<double[,], double[,]>(xs, ys);
@@ -471,18 +471,18 @@ namespace Function3DClosures {
   }
   /// <summary>One step of a strip: the grid points (i, j) and (i + 1, j).</summary>
   [Serializable()]
-  internal class F2 : Microsoft.FSharp.Core.OptimizedClosures.FastFunc2<int, int, List<Tuple<int, int>>> {
+  internal class StripStep : Microsoft.FSharp.Core.OptimizedClosures.FastFunc2<int, int, List<Tuple<int, int>>> {
     public override List<Tuple<int, int>> Invoke(int i, int j) {
       return new List<Tuple<int, int>>._Cons(new Tuple<int, int>(i, j), new List<Tuple<int, int>>._Cons(new Tuple<int, int>(i + 1, j), List<Tuple<int, int>>.uniq_Empty));
     }
   }
   /// <summary>Every grid point of the strips of an n by m grid, strip after strip.</summary>
   [Serializable()]
-  internal class F1 : Microsoft.FSharp.Core.OptimizedClosures.FastFunc2<int, int, List<Tuple<int, int>>> {
+  internal class StripPoints : Microsoft.FSharp.Core.OptimizedClosures.FastFunc2<int, int, List<Tuple<int, int>>> {
     public Function3DSynorex @this;
-    public F1(Function3DSynorex @this) : base() { this.@this = @this; }
+    public StripPoints(Function3DSynorex @this) : base() { this.@this = @this; }
     public override List<Tuple<int, int>> Invoke(int n, int m) {
-      List<List<Tuple<int, int>>> strips = FastFunc<int, int>.InvokeFast2<List<List<Tuple<int, int>>>>(this.@this.mis_1, n, m);
+      List<List<Tuple<int, int>>> strips = FastFunc<int, int>.InvokeFast2<List<List<Tuple<int, int>>>>(this.@this.makeIndexSequences, n, m);
       return Microsoft.FSharp.Primitives.Basics.List.concat<List<List<Tuple<int, int>>>, Tuple<int, int>>(strips);
     }
   }
@@ -493,8 +493,8 @@ namespace Function3DClosures {
     public DrawSurface(Function3DSynorex @this) : base() { this.@this = @this; }
     public override Unit Invoke(FastFunc<Tuple<double, double>, double> f, Device dev) {
       Function3DSynorex s = this.@this;
-      FastFunc<Tuple<int, int>, double> xOf = (FastFunc<Tuple<int, int>, double>)s.fst_2.Specialize<double>();
-      FastFunc<Tuple<int, int>, double> yOf = (FastFunc<Tuple<int, int>, double>)s.snd_2.Specialize<double>();
+      FastFunc<Tuple<int, int>, double> xOf = (FastFunc<Tuple<int, int>, double>)s.gridX.Specialize<double>();
+      FastFunc<Tuple<int, int>, double> yOf = (FastFunc<Tuple<int, int>, double>)s.gridY.Specialize<double>();
       int n = s.fset.contents.Item1.GetLength(0), m = s.fset.contents.Item1.GetLength(1);
       double[,] zs = new double[n, m];
       for (int i = 0; i < n; i++) {
@@ -504,8 +504,8 @@ namespace Function3DClosures {
         }
       }
       Tuple<double, double> minMax = FastFunc<Tuple<double[,], double[,]>, Tuple<int, int>>.InvokeFast2<Tuple<double, double>>(s.calcMinMax, new Tuple<double[,], double[,]>(zs, zs), new Tuple<int, int>(n, m));
-      FastFunc<Tuple<double, double, double>, PositionNormalColored> vertex = ((FastFunc<Tuple<double, double>, FastFunc<Tuple<double, double, double>, PositionNormalColored>>)s.fromXYZ_2.Specialize<double>()).Invoke(minMax);
-      foreach (List<Tuple<int, int>> strip in FastFunc<int, int>.InvokeFast2<List<List<Tuple<int, int>>>>(s.mis_1, n, m)) {
+      FastFunc<Tuple<double, double, double>, PositionNormalColored> vertex = ((FastFunc<Tuple<double, double>, FastFunc<Tuple<double, double, double>, PositionNormalColored>>)s.vertexFromXYZ.Specialize<double>()).Invoke(minMax);
+      foreach (List<Tuple<int, int>> strip in FastFunc<int, int>.InvokeFast2<List<List<Tuple<int, int>>>>(s.makeIndexSequences, n, m)) {
         System.Collections.Generic.List<PositionNormalColored> data = new System.Collections.Generic.List<PositionNormalColored>();
         foreach (Tuple<int, int> ij in strip) {
           data.Add(vertex.Invoke(new Tuple<double, double, double>(xOf.Invoke(ij), yOf.Invoke(ij), zs[ij.Item1, ij.Item2])));
@@ -663,7 +663,7 @@ namespace Function3DClosures {
     public Function3DSynorex Owner;
     public SetRenderState(Function3DSynorex owner) : base() { this.Owner = owner; }
     public override Unit Invoke(double t) {
-      return Owner.drawSurface1.Invoke(Owner.dev);
+      return Owner.surfaceRenderStates.Invoke(Owner.dev);
     }
   }
   [Serializable()]

@@ -41,20 +41,20 @@ namespace VSLab.Chart3D
           FastFunc<Device, Unit>>
                      drawSurface = null;
       internal FastFunc<int, FastFunc<int, List<Tuple<int, int>>>>
-      f_1 = null,
-      f_2 = null;
+      stripPoints = null,
+      stripStep = null;
       internal Ref<Tuple<double[,], double[,]>> fset;
       internal FastFunc<Tuple<int, int>,
           Tuple<double[,], double[,]>>
-      rand_fg_sets = null;
+      even_fg_sets = null;
       internal FastFunc<int, FastFunc<int, double>>
-      rand_of_fg_sets = null;
+      even_of_fg_sets = null;
 
-      internal TypeFunc fromXYZ_1, colorFromZ_1, fromXYZ_2, colorFromZ_2;
+      internal TypeFunc pointFromXYZ, colorFromZ, vertexFromXYZ, scaledColorFromZ;
       internal FastFunc<Tuple<double[,], double[,]>,
           FastFunc<Tuple<int, int>, Tuple<double, double>>>
-      calcMinMax = null; internal TypeFunc fst_1, snd_1, fst_2, snd_2;
-      internal List<CustomVertex.PositionNormalColored> green_vertexes;
+      calcMinMax = null; internal TypeFunc fst, snd, gridX, gridY;
+      internal List<CustomVertex.PositionNormalColored> axis_vertexes;
       internal FastFunc<Unit, List<CustomVertex.PositionNormalColored>> zeroToXYCross;
 
       internal List<CustomVertex.PositionNormalColored> colored_vertexes;
@@ -65,12 +65,12 @@ namespace VSLab.Chart3D
 
       internal FastFunc<view, FastFunc<moveEvent, Unit>> applyEvent;
 
-      internal FastFunc<int, FastFunc<int, List<List<Tuple<int, int>>>>> mis_1;
+      internal FastFunc<int, FastFunc<int, List<List<Tuple<int, int>>>>> makeIndexSequences;
       internal FastFunc<int, FastFunc<int, List<Tuple<int, int>>>> MakeIndexSequence;
       internal FastFunc<List<CustomVertex.PositionNormalColored>, FastFunc<Device, Unit>> translateFromXYZ, translateFromR;
       internal FastFunc<VertexBuffer, FastFunc<PrimitiveType, FastFunc<int, FastFunc<Device, Unit>>>> drawGrid;
       internal FastFunc<Device, FastFunc<CustomVertex.PositionNormalColored[], VertexBuffer>> createVertexBuffer;
-      internal FastFunc<Device, Unit> drawSurface1;
+      internal FastFunc<Device, Unit> surfaceRenderStates;
       internal FastFunc<Device, FastFunc<Function3DSynorex, Unit>> drawScene;
       internal FastFunc<Device, FastFunc<PresentParameters, FastFunc<Function3DSynorex, FastFunc<FastFunc<Unit, Unit>, Unit>>>> fillData;
       internal FastFunc<Color, FastFunc<Device, Unit>> fillColor; internal FastFunc<Function3DSynorex, FastFunc<FastFunc<Unit, Unit>, Unit>> setScene;
@@ -85,7 +85,7 @@ namespace VSLab.Chart3D
       internal FastFunc<Tuple<double, double, double>, Vector3> mkVertex;
       internal double M_PI;
       internal FastFunc<Unit, double> gettickcount;
-      internal TypeFunc make_sigmoid1;
+      internal TypeFunc mapRange;
       internal Ref<FastFunc<double,
       FastFunc<Tuple<double, double>, double>>>
           myFn;
@@ -101,7 +101,7 @@ namespace VSLab.Chart3D
         myFn = new Ref<FastFunc<double,
                                        FastFunc<Tuple<double, double>, double>>>(
             new Function3DClosures.DefaultFunction());
-        make_sigmoid1 = new Function3DClosures.MapRange();
+        mapRange = new Function3DClosures.MapRange();
         gettickcount = new Function3DClosures.TickCount();
         M_PI = Math.PI;
         mkVertex = new Function3DClosures.MakeVertex();
@@ -120,38 +120,38 @@ namespace VSLab.Chart3D
         fillColor = new Function3DClosures.FillColor();
         fillData = new Function3DClosures.FillData(this);
         drawScene = new Function3DClosures.DrawSceneFunction();
-        drawSurface1 = new Function3DClosures.DrawSurface1();
+        surfaceRenderStates = new Function3DClosures.SurfaceRenderStates();
         createVertexBuffer = new Function3DClosures.CreateVertexBuffer();
         drawGrid = new Function3DClosures.DrawGrid();
         translateFromR = new Function3DClosures.TranslateFromR(this);
         translateFromXYZ = new Function3DClosures.TranslateFromXYZ(this);
         MakeIndexSequence = new Function3DClosures.MakeIndexSequence(this);
-        mis_1 = new Function3DClosures.MakeIndexSequences(this);
+        makeIndexSequences = new Function3DClosures.MakeIndexSequences(this);
         applyEvent = new Function3DClosures.ApplyEvent(this);
         handleKeys = new Function3DClosures.HandleKeys(this);
         num_seg = 6;
         FastFunc<int, FastFunc<int, FastFunc<FastFunc<int, List<Vector3>>, List<List<Vector3>>>>> rangeMap =
-            (FastFunc<int, FastFunc<int, FastFunc<FastFunc<int, List<Vector3>>, List<List<Vector3>>>>>)make_sigmoid1.Specialize<List<Vector3>>();
+            (FastFunc<int, FastFunc<int, FastFunc<FastFunc<int, List<Vector3>>, List<List<Vector3>>>>>)mapRange.Specialize<List<Vector3>>();
         List<List<Vector3>> rows = FastFunc<int, int>.InvokeFast3<FastFunc<int, List<Vector3>>, List<List<Vector3>>>(
             rangeMap, 0, num_seg, new Function3DClosures.GridRow(this));
         vertexes = Microsoft.FSharp.Primitives.Basics.List.concat<List<List<Vector3>>, Vector3>(rows);
         colored_vertexes = vertexes.Map<CustomVertex.PositionNormalColored>(vertexFromHalfRaw.Invoke(Color.Gray));
         zeroToXYCross = new Function3DClosures.ZeroToXYCross(this);
-        green_vertexes = zeroToXYCross.Invoke(null);
-        snd_2 = new Function3DClosures.Snd2(this);
-        fst_2 = new Function3DClosures.Fst2(this);
-        snd_1 = new Function3DClosures.Snd1();
-        fst_1 = new Function3DClosures.Fst1();
+        axis_vertexes = zeroToXYCross.Invoke(null);
+        gridY = new Function3DClosures.GridY(this);
+        gridX = new Function3DClosures.GridX(this);
+        snd = new Function3DClosures.Snd();
+        fst = new Function3DClosures.Fst();
         calcMinMax = new Function3DClosures.CalcMinMax();
-        colorFromZ_2 = new Function3DClosures.ColorFromZ2(this);
-        fromXYZ_2 = new Function3DClosures.FromXYZ2(this);
-        colorFromZ_1 = new Function3DClosures.ColorFromZ1(this);
-        fromXYZ_1 = new Function3DClosures.FromXYZ1(this);
-        rand_of_fg_sets = new Function3DClosures.RandOfFgSets();
-        rand_fg_sets = new Function3DClosures.RandFgSets(this);
-        fset = new Ref<Tuple<double[,], double[,]>>(rand_fg_sets.Invoke(new Tuple<int, int>(20, 20)));
-        f_2 = new Function3DClosures.F2();
-        f_1 = new Function3DClosures.F1(this);
+        scaledColorFromZ = new Function3DClosures.ScaledColorFromZ(this);
+        vertexFromXYZ = new Function3DClosures.VertexFromXYZ(this);
+        colorFromZ = new Function3DClosures.ColorFromZ(this);
+        pointFromXYZ = new Function3DClosures.PointFromXYZ(this);
+        even_of_fg_sets = new Function3DClosures.EvenOfFgSets();
+        even_fg_sets = new Function3DClosures.EvenFgSets(this);
+        fset = new Ref<Tuple<double[,], double[,]>>(even_fg_sets.Invoke(new Tuple<int, int>(20, 20)));
+        stripStep = new Function3DClosures.StripStep();
+        stripPoints = new Function3DClosures.StripPoints(this);
         drawSurface = new Function3DClosures.DrawSurface(this);
         sig_params = new Ref<Tuple<double, double>>(new Tuple<double, double>(0.0, 1.5));
         sigmoid = new Function3DClosures.Sigmoid(this);
@@ -240,7 +240,7 @@ namespace VSLab.Chart3D
         set
         {
           axisColor.contents = value;
-          green_vertexes = zeroToXYCross.Invoke(null);
+          axis_vertexes = zeroToXYCross.Invoke(null);
           base.Invalidate();
         }
       }
