@@ -83,7 +83,7 @@ public static partial class VSLabCore
             if (!visible)
             {
                 visible = true;
-                int x = SendMessage(target, (int)Messages.CM_SHOWWINDOW, new IntPtr(1), IntPtr.Zero);
+                SendMessage(target, (int)Messages.CM_SHOWWINDOW, new IntPtr(1), IntPtr.Zero);
             }
 
             clip = g.ClipRectangle;
@@ -98,9 +98,9 @@ public static partial class VSLabCore
         {
             if (caretVisible)
             {
-                int b = VSLabCore.CreateCaret(this.Handle, IntPtr.Zero, caretSize.Width, caretSize.Height);
-                b = VSLabCore.SetCaretPos(caretPosition.X, caretPosition.Y);
-                b = VSLabCore.ShowCaret(this.Handle);
+                VSLabCore.CreateCaret(this.Handle, IntPtr.Zero, caretSize.Width, caretSize.Height);
+                VSLabCore.SetCaretPos(caretPosition.X, caretPosition.Y);
+                VSLabCore.ShowCaret(this.Handle);
             }
         }
 
@@ -109,7 +109,7 @@ public static partial class VSLabCore
         {
             if (caretVisible)
             {
-                int b = VSLabCore.DestroyCaret();
+                VSLabCore.DestroyCaret();
             }
         }
 
@@ -118,9 +118,9 @@ public static partial class VSLabCore
             caretSize = s;
             if (this.Focused)
             {
-                int b = VSLabCore.DestroyCaret();
-                b = VSLabCore.CreateCaret(this.Handle, IntPtr.Zero, caretSize.Width, caretSize.Height);
-                b = VSLabCore.ShowCaret(this.Handle);
+                VSLabCore.DestroyCaret();
+                VSLabCore.CreateCaret(this.Handle, IntPtr.Zero, caretSize.Width, caretSize.Height);
+                VSLabCore.ShowCaret(this.Handle);
             }
         }
 
@@ -138,21 +138,15 @@ public static partial class VSLabCore
                     switch (msg)
                     {
                         case Messages.WM_PAINT:
-                            int l, t;
-                            l = clip.Left; t = clip.Top;
-                            int clip_left, clip_right, r, b;
-                            clip_left = l << 16 | (t & 65535);
-                            r = clip.Width; b = clip.Height;
-                            clip_right = r << 16 | (b & 65535);
-                            int z = SendMessage(target, (int)Messages.CM_PAINT, new IntPtr(clip_left), new IntPtr(clip_right));
+                            int leftTop = clip.Left << 16 | (clip.Top & 65535);
+                            int size = clip.Width << 16 | (clip.Height & 65535);
+                            SendMessage(target, (int)Messages.CM_PAINT, new IntPtr(leftTop), new IntPtr(size));
                             break;
 
                         case Messages.WM_ERASEBKGND:
-                            l = clip.Left; t = clip.Top;
-                            clip_left = l << 16 | (t & 65535);
-                            r = clip.Width; b = clip.Height;
-                            clip_right = r << 16 | (b & 65535);
-                            z = SendMessage(target, (int)Messages.CM_PAINTBACKGROUND, new IntPtr(clip_left), new IntPtr(clip_right));
+                            leftTop = clip.Left << 16 | (clip.Top & 65535);
+                            size = clip.Width << 16 | (clip.Height & 65535);
+                            SendMessage(target, (int)Messages.CM_PAINTBACKGROUND, new IntPtr(leftTop), new IntPtr(size));
                             break;
 
                         case Messages.WM_MOUSEMOVE:
@@ -160,7 +154,7 @@ public static partial class VSLabCore
                             if (mousePosition != m.LParam)
                             {
                                 mousePosition = m.LParam;
-                                int y = SendMessage(target, m.Msg, m.WParam, m.LParam);
+                                SendMessage(target, m.Msg, m.WParam, m.LParam);
                             }
                             break;
 
@@ -174,13 +168,13 @@ public static partial class VSLabCore
                                     visible = false;
                                     if (target != IntPtr.Zero)
                                     {
-                                        int v = SendMessage(target, (int)Messages.CM_SHOWWINDOW, IntPtr.Zero, IntPtr.Zero);
+                                        SendMessage(target, (int)Messages.CM_SHOWWINDOW, IntPtr.Zero, IntPtr.Zero);
                                     }
                                 }
                                 else
                                 {
                                     visible = true;
-                                    int x = SendMessage(target, (int)Messages.CM_SHOWWINDOW, new IntPtr(1), IntPtr.Zero);
+                                    SendMessage(target, (int)Messages.CM_SHOWWINDOW, new IntPtr(1), IntPtr.Zero);
                                 }
                             }
 
@@ -196,16 +190,16 @@ public static partial class VSLabCore
                                     caretVisible = false;
                                     break;                                
                                 case CaretFlags.ShowCaret:
-                                    int y = VSLabCore.ShowCaret(this.Handle);
+                                    VSLabCore.ShowCaret(this.Handle);
                                     break;
                                 case CaretFlags.HideCaret:
-                                    y = VSLabCore.HideCaret(this.Handle);
+                                    VSLabCore.HideCaret(this.Handle);
                                     break;
                             }
                             break;
                         case Messages.CM_CARETPOS:
                             caretPosition = new Point((int)m.WParam, (int)m.LParam);
-                            int c = VSLabCore.SetCaretPos(caretPosition.X, caretPosition.Y);
+                            VSLabCore.SetCaretPos(caretPosition.X, caretPosition.Y);
                             break;
                         case Messages.CM_CARETSIZE:
                             UpdateCaretSize(new Size((int)m.WParam, (int)m.LParam));
@@ -215,7 +209,7 @@ public static partial class VSLabCore
                             break;
                         default:
                             // forward events straight to synorex
-                            int q = SendMessage(target, m.Msg, m.WParam, m.LParam);
+                            SendMessage(target, m.Msg, m.WParam, m.LParam);
                             break;
                     }
                 }
