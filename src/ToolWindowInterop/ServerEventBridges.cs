@@ -80,18 +80,14 @@ namespace ToolWindowInterop
     [Serializable]
     internal class ToolWindowVisibilityUpdater : FSharpFunc<System.EventArgs, Unit>
     {
-      public VSLab.Synorex x; 
-      internal ToolWindowVisibilityUpdater(VSLab.Synorex x)
+      public VSLab.Synorex synorex; 
+      internal ToolWindowVisibilityUpdater(VSLab.Synorex synorex)
       {
-        this.x = x;
+        this.synorex = synorex;
       }
       public override Unit Invoke(EventArgs _arg1)
       {
-        var target = x.target;
-        var message = 32771;
-        var wParam = unchecked((IntPtr)0L);
-        var lParam = x.ToolWindow.Visible ? unchecked((IntPtr)1L) : unchecked((IntPtr)0L);
-        int result = VSLab.Environment.SendMessage(target, message, wParam, lParam);
+        VSLab.Environment.SendMessage(synorex.target, (int)VSLabCore.Messages.CM_SHOWWINDOW, IntPtr.Zero, synorex.ToolWindow.Visible ? new IntPtr(1) : IntPtr.Zero);
         return null;
       }
     }
