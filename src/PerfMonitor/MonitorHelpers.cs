@@ -41,11 +41,9 @@ namespace PerfMonitor
                 Process fs = System.Diagnostics.Process.GetCurrentProcess();
 
                 DateTime ct = DateTime.Now;
-                PerfMonSynorex @this = this.@this;
-                @this.VsCpuPercent = Math.Min((int) ((100 * (vs.TotalProcessorTime - this.@this.LastVsCpuTime).TotalMilliseconds) / (ct - this.@this.LastSampleTime).TotalMilliseconds), 100);
+                this.@this.VsCpuPercent = Math.Min((int) ((100 * (vs.TotalProcessorTime - this.@this.LastVsCpuTime).TotalMilliseconds) / (ct - this.@this.LastSampleTime).TotalMilliseconds), 100);
                 
-                PerfMonSynorex this2 = this.@this;
-                this2.FsCpuPercent = Math.Min((int) ((100 * (fs.TotalProcessorTime - this.@this.LastFsCpuTime).TotalMilliseconds) / (ct - this.@this.LastSampleTime).TotalMilliseconds), 100);
+                this.@this.FsCpuPercent = Math.Min((int) ((100 * (fs.TotalProcessorTime - this.@this.LastFsCpuTime).TotalMilliseconds) / (ct - this.@this.LastSampleTime).TotalMilliseconds), 100);
                 this.@this.LastSampleTime = ct;
                 this.@this.LastVsCpuTime = vs.TotalProcessorTime;
                 this.@this.LastFsCpuTime = fs.TotalProcessorTime;

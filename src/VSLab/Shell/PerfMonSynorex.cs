@@ -76,8 +76,8 @@ namespace VSLab.Shell {
         public override void OnPaint(PaintEventArgs e)
         {
             Graphics g = e.Graphics;
-            MonitorHelpers.DrawMeter(this, g, "VS: " + VsCpuPercent + "%", VsCpuPercent, (PointF)new Point(10, 5));
-            MonitorHelpers.DrawMeter(this, g, "FS: " + FsCpuPercent + "%", FsCpuPercent, (PointF)new Point(10, 17));
+            MonitorHelpers.DrawMeter(this, g, "VS: " + VsCpuPercent + "%", VsCpuPercent, new Point(10, 5));
+            MonitorHelpers.DrawMeter(this, g, "FS: " + FsCpuPercent + "%", FsCpuPercent, new Point(10, 17));
             if (MemoryVisible)
             {
                 g.DrawString(String.Format("F# ws: {0:f3}Mb", WorkingSetMb), this.Font, Brushes.White, new RectangleF(115, 5, 100, 10));
