@@ -29,8 +29,7 @@ namespace PackageInstaller
             PackageSourcePath = Program.Arguments[Program.PackageArgIndex];
             if (Program.Arguments.Length > 2)
             {
-                int num = Program.Arguments.Length - 2;
-                for (int i = 1; i < (1 + num); i++)
+                for (int i = 1; i < Program.Arguments.Length - 1; i++)
                 {
                     string str = Program.Arguments[i];
                     if (string.Equals(str, "-user"))
@@ -47,8 +46,7 @@ namespace PackageInstaller
                     }
                     else
                     {
-                        string s = str;
-                        Program.error<Unit>(Printf.sprintf<Format<FastFunc<string, string>, Unit, string, string, string>, FastFunc<string, string>>(new Format<FastFunc<string, string>, Unit, string, string, string>("Invalid switch %s")).Invoke(s));
+                        Program.error<Unit>(Printf.sprintf<Format<FastFunc<string, string>, Unit, string, string, string>, FastFunc<string, string>>(new Format<FastFunc<string, string>, Unit, string, string, string>("Invalid switch %s")).Invoke(str));
                     }
                 }
             }
