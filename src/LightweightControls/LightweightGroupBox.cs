@@ -65,10 +65,9 @@ namespace LightweightControls
             var renderStyle = this.enabled ? System.Windows.Forms.VisualStyles.GroupBoxState.Normal : System.Windows.Forms.VisualStyles.GroupBoxState.Disabled;
             var textSize = g.MeasureString(this.Text, this.font);
             var textHeight = (int)(textSize.Height / 2.0f);
-            var bounds = new Rectangle(0, textHeight, new Rectangle(Point.Empty, this.size).Width, new Rectangle(Point.Empty, this.size).Height - textHeight);
-            var textBrush = Brushes.Black;
+            var bounds = new Rectangle(0, textHeight, this.size.Width, this.size.Height - textHeight);
             var rtl = (this.rightToLeft == System.Windows.Forms.RightToLeft.Inherit ? this.container.Value.RightToLeft : this.rightToLeft) == System.Windows.Forms.RightToLeft.Yes;
-            var textX = rtl == false ? 6 : new Rectangle(Point.Empty, this.size).Width - (int)textSize.Width - 6;
+            var textX = rtl == false ? 6 : this.size.Width - (int)textSize.Width - 6;
             var textPosition = new Point(textX + this.position.X, this.position.Y);
             System.Windows.Forms.GroupBoxRenderer.DrawGroupBox(g, bounds, renderStyle);
             System.Windows.Forms.TextRenderer.DrawText(g, text, this.font, textPosition, this.foreColor, container.Value.BackColor);

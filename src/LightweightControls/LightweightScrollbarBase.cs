@@ -208,7 +208,7 @@ namespace LightweightControls
             updateArrowAndTrack((int)Math.Round((double)delta * getUpdateDelta()));
         }
 
-        internal bool drawThumb { get { return System.Windows.Forms.VisualStyles.VisualStyleRenderer.IsElementDefined(System.Windows.Forms.VisualStyles.VisualStyleElement.ScrollBar.GripperHorizontal.Normal); } } // GTK draws no grips
+        internal bool drawThumbGrip { get { return System.Windows.Forms.VisualStyles.VisualStyleRenderer.IsElementDefined(System.Windows.Forms.VisualStyles.VisualStyleElement.ScrollBar.GripperHorizontal.Normal); } } // GTK draws no grips
 
         internal void moveIncrement() { this.move(smallChange); }
         internal void moveDecrement() { this.move(-smallChange); }
@@ -369,9 +369,9 @@ namespace LightweightControls
 
                     this.drawThumbFunc(gfx, _decrementArrow, decrementArrowState);
                     Tuple<Color, Color> tup = decrementArrowState == System.Windows.Forms.VisualStyles.ScrollBarState.Normal ? normalColors : hotColors;
-                    Color fillColor = tup.Item2;
-                    Color borderColor = tup.Item1;
-                    this.drawDecrementArrow(gfx, borderColor, fillColor);
+                    Color fillColor = tup.Item1;
+                    Color borderColor = tup.Item2;
+                    this.drawDecrementArrow(gfx, fillColor, borderColor);
                 }
                 else
                 {
@@ -405,7 +405,7 @@ namespace LightweightControls
                 }
                 this.drawThumbFunc(gfx, _thumb, thumbSizingBottomTopState);
 
-                if (drawThumb)
+                if (drawThumbGrip)
                 {
                     this.drawThumbGripFunc(gfx, _thumb, thumbSizingBottomTopState);
                 }
@@ -433,9 +433,9 @@ namespace LightweightControls
 
                     this.drawThumbFunc(gfx, _incrementArrow, incrementArrowState);
                     Tuple<Color, Color> tup = incrementArrowState == System.Windows.Forms.VisualStyles.ScrollBarState.Normal ? normalColors : hotColors;
-                    Color fillColor = tup.Item2;
-                    Color borderColor = tup.Item1;
-                    this.drawIncrementArrow(gfx, borderColor, fillColor);
+                    Color fillColor = tup.Item1;
+                    Color borderColor = tup.Item2;
+                    this.drawIncrementArrow(gfx, fillColor, borderColor);
                 }
                 else
                 {
