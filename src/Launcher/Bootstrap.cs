@@ -39,9 +39,9 @@ namespace Launcher
             public CategoryFactory()
             {
             }
-            public override Attribute Invoke(string function)
+            public override Attribute Invoke(string category)
             {
-                return new System.ComponentModel.CategoryAttribute(function);
+                return new System.ComponentModel.CategoryAttribute(category);
             }
         }
     }

@@ -8,7 +8,7 @@ namespace VSLab.Chart3D
     public static class Package
     {
         /// <summary>
-        /// Данные пакета
+        /// The Chart3D package: opens VSLab.Chart3D in F# Interactive.
         /// </summary>
         [Serializable]
         [CompilationMapping(SourceConstructFlags.ObjectType)]
