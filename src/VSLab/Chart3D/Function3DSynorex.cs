@@ -272,11 +272,11 @@ namespace VSLab.Chart3D
         }
         else
         {
-          MouseEventArgs args2 = opt._Some1;
+          MouseEventArgs lastArgs = opt._Some1;
           // OK, lastMouseDown was of the form (Some(args)).  We can update the view accordingly
           moveEvent mv = new moveEvent(
-            args.X - args2.X,
-            args2.Y - args.Y,
+            args.X - lastArgs.X,
+            lastArgs.Y - args.Y,
             (int)args.Button,
             (int)Control.ModifierKeys
           );
